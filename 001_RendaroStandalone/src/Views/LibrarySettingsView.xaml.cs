@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Rendaro.Standalone.Views
+{
+    public partial class LibrarySettingsView : UserControl
+    {
+    }
+}

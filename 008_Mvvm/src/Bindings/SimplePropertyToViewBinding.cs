@@ -1,0 +1,61 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Mvvm.Bindings
+{
+	/// <summary>
+	/// Binds each view model property to the same-named element of exactly type T, unless that
+	/// property is already bound.
+	/// </summary>
+	public class SimplePropertyToViewBinding<T> : ViewBinding where T : FrameworkElement
+	{
+		private readonly DependencyProperty _propertyToBind;
+
+		public SimplePropertyToViewBinding(DependencyProperty propertyToBind)
+		{
+			_propertyToBind = propertyToBind;
+		}
+
+		public override void SetupView(
+			ViewFactory viewFactory,
+			FrameworkElement view,
+			object viewModel)
+		{
+			viewModel
+				.GetType()
+				.GetProperties()
+				.Select(it => new { FrameworkElement = view.FindName(it.Name).AsExactly<T>(), Property = it })
+				.Where(it => it.FrameworkElement != null)
+				.Where(it =>
+				{
+					var frameworkElement = it.FrameworkElement;
+					return frameworkElement.GetBindingExpression(_propertyToBind) == null;
+				})
+				.ForEach(it =>
+				         	{
+								// With a setter the binding writes on every keystroke; a
+								// write-only property gets OneWayToSource.
+								if (it.Property.GetSetMethod() != null)
+								{
+									Binding binding;
+									var frameworkElement = it.FrameworkElement;
+									frameworkElement.SetBinding(_propertyToBind,	 binding = new Binding(it.Property.Name) 
+											{
+												UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
+												Mode = it.Property.GetGetMethod() != null ? BindingMode.TwoWay : BindingMode.OneWayToSource
+											});
+								}
+								else
+								{
+									// With no setter the default binding mode is used, and for
+									// TextBox.Text that mode is two-way, so it may try to write to
+									// a property without a setter.
+									var frameworkElement = it.FrameworkElement;
+						            frameworkElement.SetBinding(_propertyToBind, it.Property.Name);
+								}
+				         	});
+		}
+	}
+}

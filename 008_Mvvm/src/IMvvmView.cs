@@ -1,0 +1,7 @@
+namespace Mvvm
+{
+    public interface IMvvmView
+    {
+        void OnViewSetupComplete();
+    }
+}
