@@ -75,7 +75,7 @@ namespace Rendaro {
                 .GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Select(it => new FieldAndPropWrapper(
                     memberName: it.Name,
-                    returnType: it.FieldType,
+                    memberType: it.FieldType,
                     persist: it.HasAttribute<PersistAttribute>(),
                     getValueMethod: index => it.FieldType.IsArray && index.HasValue ? ((Array)it.Get(Patch)).GetValue(index.Value) : it.Get(Patch),
                     setValueMethod: (value, index) => {
@@ -98,7 +98,7 @@ namespace Rendaro {
                 .GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Select(it => new FieldAndPropWrapper(
                     memberName: it.Name,
-                    returnType: it.PropertyType,
+                    memberType: it.PropertyType,
                     persist: it.HasAttribute<PersistAttribute>(),
                     getValueMethod: it.GetGetMethod(true) != null ? (Func<int?, object>)(index => it.Get(Patch)) : (index => null),
                     setValueMethod: it.GetSetMethod(true) != null ? (Action<object, int?>)((value, index) => {
@@ -168,7 +168,7 @@ namespace Rendaro {
         public PatchDto ToDto() {
             return new PatchDto {
                 RootPath = RootPath,
-                Properties = PersistProperties.Select(it => new PropertyDto(it.MemberName, it.GetValueMethod(null))).ToArray()
+                Properties = PersistProperties.Select(it => new PropertyDto(it.MemberName, it.GetValueMethod(null))).ToList()
             };
         }
 

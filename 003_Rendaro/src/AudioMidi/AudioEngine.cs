@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading;
-using Rendaro.Bindings;
 using Rendaro.HostObjects;
 using Rendaro.Logging;
 using Rendaro.Messages;

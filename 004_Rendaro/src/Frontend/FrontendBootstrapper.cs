@@ -1,5 +1,5 @@
 using Rendaro.Frontend.Controls;
-using Rendaro.Frontend.OnlineDebugging.ViewModels;
+using Rendaro.OnlineDebugging.ViewModels;
 using Rendaro.Frontend.ViewModels;
 using Rendaro.Frontend.Views;
 using Autofac;

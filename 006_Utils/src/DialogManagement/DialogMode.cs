@@ -29,5 +29,9 @@ namespace Utils.DialogManagement
         /// Display a Yes, a No and a Cancel button.
         /// </summary>
         YesNoCancel,
+        /// <summary>
+        /// Display an error message with an OK button.
+        /// </summary>
+        Error,
     }
 }

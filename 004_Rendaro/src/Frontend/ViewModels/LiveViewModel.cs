@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Rendaro.AudioMidi;
 using Rendaro.Logging;
+using Rendaro.Util;
 using Rendaro.Messages;
 using Mvvm;
 using Utils;

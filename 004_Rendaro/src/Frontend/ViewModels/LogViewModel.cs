@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Collections.ObjectModel;
+using Rendaro.Util;
 using Utils;
 using Utils.Messaging;
 

@@ -1,0 +1,8 @@
+namespace Rendaro.Frontend.Controls
+{
+    public enum EditorLanguage
+    {
+        CSharp,
+        Xaml
+    }
+}
