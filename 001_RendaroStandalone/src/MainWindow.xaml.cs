@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using Rendaro.Shell;
+using Rendaro.Frontend;
 using Utils;
 
 namespace Rendaro.Standalone

@@ -28,4 +28,11 @@ namespace Rendaro.Standalone.Messages
 	internal class TransportPlayRequestMessage
 	{
 	}
+
+	/// <summary>
+	/// Asks for the transport to go back to sample 0.
+	/// </summary>
+	internal class TransportGotoStartRequestMessage
+	{
+	}
 }

@@ -9,9 +9,9 @@ using Rendaro;
 
 namespace Rendaro.Standalone.MidiDotNetStuff
 {
-   public class DotNetMidi : IMidi, IDisposable
+   public class DotNetMidi : MidiBase, IDisposable
 	{
-	   public event Action<MidiMessage> OnMessage;
+	   public override event Action<MidiMessage> OnMessage;
 	   public event MessageEventHandler SendMessage;
 
 	   private readonly IUserLogger _logger;
@@ -65,8 +65,9 @@ namespace Rendaro.Standalone.MidiDotNetStuff
 	   /// Does nothing without an output device. Only note on, note off and control change are
 	   /// supported; any other message type throws.
 	   /// </summary>
-	   public void SendMidiMessage(MidiMessage message)
+	   public override void SendMidiMessage(MidiMessage message)
 		{
+		   base.SendMidiMessage(message);
 		   if (OutputDevice == null) return;
 		   if (message is Rendaro.Midi.NoteOnMessage) {
 		      var msg = message as Rendaro.Midi.NoteOnMessage;

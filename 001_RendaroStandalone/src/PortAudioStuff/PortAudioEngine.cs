@@ -46,6 +46,11 @@ namespace Rendaro.Standalone.PortAudioStuff
 		   SendMessage(new TransportPausingMessage());
 		}
 
+	   public void HandleMessage(TransportGotoStartRequestMessage message)
+	   {
+	      _samplePosition = 0;
+	   }
+
 	   public void HandleMessage(SongTempoChangeRequestMessage message)
 	   {
 	      _songTempo = message.Value;
@@ -112,6 +117,14 @@ namespace Rendaro.Standalone.PortAudioStuff
                _outBuffers[i] = new double[blockSize];
             }
          }
+
+			// The input comes interleaved as well: sample i of channel c is at index i*inCount+c.
+			var inBuffer = (float*)audioInputBuffer.ToPointer();
+			for (var i = 0; inBuffer != null && i < blockSize; i++) {
+				for (var c = 0; c < inCount; c++) {
+					_inBuffers[c][i] = inBuffer[i * inCount + c];
+				}
+			}
 
 			// GetChannelValue and SetChannelValue index the buffers with CurrentCycle, which is
 			// expected to stay below this count.

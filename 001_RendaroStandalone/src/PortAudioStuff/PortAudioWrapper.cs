@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PortAudioSharp;
+
+namespace Rendaro.Standalone.PortAudioStuff
+{
+    /// <summary>
+    /// One PortAudio stream of interleaved float samples, with all channels of its devices.
+    /// </summary>
+    internal sealed class PortAudioWrapper : IDisposable
+    {
+        // Held here, so the collector leaves the delegate alive while PortAudio calls it.
+        private readonly PortAudio.PaStreamCallbackDelegate _callback;
+        private IntPtr _stream;
+
+        public PortAudioWrapper(int sampleRate, uint bufferSize, PortAudio.PaDeviceInfo inputDevice, PortAudio.PaDeviceInfo outputDevice, PortAudio.PaStreamCallbackDelegate callback)
+        {
+            _callback = callback;
+            PortAudio.Check(PortAudio.Pa_Initialize());
+            try
+            {
+                var devices = PortAudioExtensions.GetDevices().ToList();
+                PortAudio.Check(PortAudio.Pa_OpenStream(out _stream,
+                    GetParameters(devices, inputDevice, inputDevice.maxInputChannels, inputDevice.defaultLowInputLatency),
+                    GetParameters(devices, outputDevice, outputDevice.maxOutputChannels, outputDevice.defaultLowOutputLatency),
+                    sampleRate, bufferSize, 0, _callback, IntPtr.Zero));
+            }
+            catch
+            {
+                PortAudio.Pa_Terminate();
+                throw;
+            }
+        }
+
+        public void Start()
+        {
+            PortAudio.Check(PortAudio.Pa_StartStream(_stream));
+        }
+
+        public void Stop()
+        {
+            PortAudio.Check(PortAudio.Pa_StopStream(_stream));
+        }
+
+        public void Dispose()
+        {
+            if (_stream == IntPtr.Zero)
+                return;
+            PortAudio.Pa_CloseStream(_stream);
+            _stream = IntPtr.Zero;
+            PortAudio.Pa_Terminate();
+        }
+
+        /// <summary>
+        /// No parameters for NoDevice, so that direction stays closed.
+        /// </summary>
+        private static PortAudio.PaStreamParameters[] GetParameters(List<PortAudio.PaDeviceInfo> devices, PortAudio.PaDeviceInfo device, int channelCount, double latency)
+        {
+            var index = devices.FindIndex(it => it.name == device.name);
+            if (index < 0 || channelCount == 0)
+                return null;
+            return new[]
+            {
+                new PortAudio.PaStreamParameters { device = index, channelCount = channelCount, sampleFormat = PortAudio.paFloat32, suggestedLatency = latency }
+            };
+        }
+    }
+
+    internal static class PortAudioExtensions
+    {
+        /// <summary>
+        /// Stands for no device: a side set to it is not opened.
+        /// </summary>
+        public static readonly PortAudio.PaDeviceInfo NoDevice = new PortAudio.PaDeviceInfo { name = "No device" };
+
+        public static IEnumerable<PortAudio.PaDeviceInfo> GetDevices()
+        {
+            PortAudio.Check(PortAudio.Pa_Initialize());
+            try
+            {
+                var count = PortAudio.Check(PortAudio.Pa_GetDeviceCount());
+                return Enumerable.Range(0, count).Select(PortAudio.GetDeviceInfo).ToList();
+            }
+            finally
+            {
+                PortAudio.Pa_Terminate();
+            }
+        }
+
+        public static PortAudio.PaDeviceInfo GetDefaultInputDevice()
+        {
+            return GetDevice(PortAudio.Pa_GetDefaultInputDevice);
+        }
+
+        public static PortAudio.PaDeviceInfo GetDefaultOutputDevice()
+        {
+            return GetDevice(PortAudio.Pa_GetDefaultOutputDevice);
+        }
+
+        private static PortAudio.PaDeviceInfo GetDevice(Func<int> getIndex)
+        {
+            PortAudio.Check(PortAudio.Pa_Initialize());
+            try
+            {
+                var index = getIndex();
+                return index == PortAudio.paNoDevice ? NoDevice : PortAudio.GetDeviceInfo(index);
+            }
+            finally
+            {
+                PortAudio.Pa_Terminate();
+            }
+        }
+    }
+}
