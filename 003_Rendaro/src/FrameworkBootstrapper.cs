@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Reflection;
 using Autofac;
 using NLog;
@@ -66,7 +68,34 @@ namespace Rendaro
         /// </summary>
         protected void RegisterAssemblyTypes(Assembly assembly)
         {
-            ContainerBuilder.RegisterAssemblyTypes(assembly).FindConstructorsWith(BindingFlags.Public | BindingFlags.NonPublic);
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(it => it != null).ToArray();
+            }
+            ContainerBuilder.RegisterTypes(types.Where(CanLoad).ToArray()).FindConstructorsWith(BindingFlags.Public | BindingFlags.NonPublic);
+        }
+
+        /// <summary>
+        /// False for a type that needs a missing assembly, e.g. a control where WPF is missing: it
+        /// could not be built anyway.
+        /// </summary>
+        private static bool CanLoad(Type type)
+        {
+            try
+            {
+                // Asking for an interface makes the runtime load the type with its fields.
+                typeof(IDisposable).IsAssignableFrom(type);
+                return true;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Autofac;
+using Rendaro.AudioMidi;
+using Rendaro.Midi;
+using Utils.DialogManagement;
+using Utils.Messaging;
+using Xunit;
+
+// The tests share one Rendaro folder and one loopback MIDI device.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Rendaro.Tests
+{
+    /// <summary>
+    /// The framework's composition with the given registrations and the stand-ins for what the
+    /// host program supplies.
+    /// </summary>
+    class TestBootstrapper : FrameworkBootstrapper
+    {
+        public TestBootstrapper(Action<ContainerBuilder> register = null)
+        {
+            ContainerBuilder.RegisterType<FakeAudioInfo>().As<IAudioInfo>().SingleInstance();
+            ContainerBuilder.RegisterType<FakeMidi>().AsSelf().As<IMidi>().SingleInstance();
+            ContainerBuilder.RegisterType<FakeDialogManager>().AsSelf().As<IDialogManager>().SingleInstance();
+            ContainerBuilder.RegisterType<FakeEnsembleRunner>().As<IEnsembleRunner>().SingleInstance();
+            ContainerBuilder.RegisterType<MessageProbe>().SingleInstance();
+            if (register != null)
+                register(ContainerBuilder);
+            BuildContainer();
+        }
+
+        public new IContainer Container
+        {
+            get { return base.Container; }
+        }
+
+        public T Resolve<T>()
+        {
+            return Container.Resolve<T>();
+        }
+
+        public void RegisterAssembly(Type type)
+        {
+            RegisterAssemblyTypes(type.Assembly);
+        }
+    }
+
+    class FakeAudioInfo : IAudioInfo
+    {
+        public double SongTempo { get { return 120; } }
+        public double SampleRate { get { return 44100; } }
+        public double SamplePosition { get { return 0; } }
+        public bool IsTransportPlaying { get { return false; } }
+    }
+
+    class FakeMidi : MidiBase
+    {
+        public override event Action<MidiMessage> OnMessage;
+
+        public void Receive(MidiMessage message)
+        {
+            OnMessage(message);
+        }
+    }
+
+    class FakeEnsembleRunner : IEnsembleRunner
+    {
+        public void Run(string fileName, Lazy<IEnumerable<Persistence.PatchDto>> pendingRestoreInfo = null) { }
+        public void Stop() { }
+        public void ReportRuntimeError(Exception exception) { }
+    }
+
+    /// <summary>
+    /// Answers every dialog at once with the button in Answer, and the input in Input.
+    /// </summary>
+    class FakeDialogManager : IDialogManager
+    {
+        public string Answer = "Yes";
+        public string Input;
+        public readonly List<string> Messages = new List<string>();
+
+        public IMessageDialog CreateMessageDialog(string message, DialogMode mode)
+        {
+            return CreateMessageDialog(message, null, mode);
+        }
+
+        public IMessageDialog CreateMessageDialog(string message, string title, DialogMode mode)
+        {
+            return new Dialog(this) { Message = message };
+        }
+
+        public IInputDialog CreateInputDialog(string title, DialogMode mode)
+        {
+            return new Dialog(this) { Message = title };
+        }
+
+        class Dialog : IInputDialog
+        {
+            readonly FakeDialogManager _manager;
+            public Dialog(FakeDialogManager manager) { _manager = manager; }
+            public string Message { get; set; }
+            public string Value { get { return _manager.Input; } }
+            public Action Ok { get; set; }
+            public Action Yes { get; set; }
+            public Action No { get; set; }
+            public string YesText { get; set; }
+            public string NoText { get; set; }
+
+            public void Show()
+            {
+                _manager.Messages.Add(Message);
+                var action = _manager.Answer == "Yes" ? Yes : _manager.Answer == "No" ? No : Ok;
+                if (action != null)
+                    action();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Receives every message, and sends what a test gives it.
+    /// </summary>
+    class MessageProbe
+    {
+        public readonly List<object> Received = new List<object>();
+
+        public event MessageEventHandler SendMessage;
+
+        public void HandleMessage(object message)
+        {
+            Received.Add(message);
+        }
+
+        public void Send(object message)
+        {
+            SendMessage(message);
+        }
+    }
+
+    static class TestFolders
+    {
+        /// <summary>
+        /// A new, empty folder inside the library.
+        /// </summary>
+        public static string NewLibraryFolder(Env env)
+        {
+            var folder = Path.Combine(env.PatchPath, "Test" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(10);
+        }
+    }
+}
