@@ -158,3 +158,58 @@ namespace Rendaro.Tests
         }
     }
 }
+
+namespace Rendaro.Tests
+{
+    using System.Linq;
+    using System.Reflection;
+
+    /// <summary>
+    /// Reaches Rendaro.Core's internal members by reflection: under Mono, an InternalsVisibleTo
+    /// beside Rendaro.Core's WPF ThemeInfo attribute aborts the runtime.
+    /// </summary>
+    static class Internals
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static Type CoreType(string name)
+        {
+            return typeof(FrameworkBootstrapper).Assembly.GetType(name, true);
+        }
+
+        public static object New(string typeName, params object[] args)
+        {
+            return Activator.CreateInstance(CoreType(typeName), Members, null, args, null);
+        }
+
+        public static object Call(this object target, string method, params object[] args)
+        {
+            return CallOn(target.GetType(), target, method, args);
+        }
+
+        public static object CallStatic(string typeName, string method, params object[] args)
+        {
+            return CallOn(CoreType(typeName), null, method, args);
+        }
+
+        public static object Get(this object target, string property)
+        {
+            return target.GetType().GetProperty(property, Members).GetValue(target, null);
+        }
+
+        static object CallOn(Type type, object target, string method, object[] args)
+        {
+            var candidates = type.GetMethods(Members).Where(it => it.Name == method && it.GetParameters().Length == args.Length);
+            var match = candidates.First(it => it.GetParameters().Zip(args, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(ok => ok));
+            try
+            {
+                return match.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+    }
+}

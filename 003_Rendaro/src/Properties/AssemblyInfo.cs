@@ -1,6 +1,4 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 
 // The patch controls' default styles are in Themes/Generic.xaml.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-[assembly: InternalsVisibleTo("Rendaro.Tests")]
