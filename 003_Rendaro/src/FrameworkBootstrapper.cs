@@ -1,7 +1,6 @@
-using System;
-using System.Linq;
 using System.Reflection;
 using Autofac;
+using Autofac.Features.ResolveAnything;
 using NLog;
 using Rendaro.AudioMidi;
 using Rendaro.Compilation;
@@ -68,34 +67,11 @@ namespace Rendaro
         /// </summary>
         protected void RegisterAssemblyTypes(Assembly assembly)
         {
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(it => it != null).ToArray();
-            }
-            ContainerBuilder.RegisterTypes(types.Where(CanLoad).ToArray()).FindConstructorsWith(BindingFlags.Public | BindingFlags.NonPublic);
-        }
-
-        /// <summary>
-        /// False for a type that needs a missing assembly, e.g. a control where WPF is missing: it
-        /// could not be built anyway.
-        /// </summary>
-        private static bool CanLoad(Type type)
-        {
-            try
-            {
-                // Asking for an interface makes the runtime load the type with its fields.
-                typeof(IDisposable).IsAssignableFrom(type);
-                return true;
-            }
-            catch (TypeLoadException)
-            {
-                return false;
-            }
+            // Each type is registered when it is first asked for: the container loads a registered
+            // type with its fields, and where WPF is missing, a type holding a WPF object fails to
+            // load and takes every type loaded after it that holds it along.
+            ContainerBuilder.RegisterSource(new AnyConcreteTypeNotAlreadyRegisteredSource(type => type.Assembly == assembly)
+                .WithRegistrationsAs(it => it.FindConstructorsWith(BindingFlags.Public | BindingFlags.NonPublic)));
         }
 
         /// <summary>

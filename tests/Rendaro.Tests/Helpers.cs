@@ -20,8 +20,10 @@ namespace Rendaro.Tests
     /// </summary>
     class TestBootstrapper : FrameworkBootstrapper
     {
-        public TestBootstrapper(Action<ContainerBuilder> register = null)
+        public TestBootstrapper(Action<ContainerBuilder> register = null, Type programType = null)
         {
+            if (programType != null)
+                RegisterAssemblyTypes(programType.Assembly);
             ContainerBuilder.RegisterType<FakeAudioInfo>().As<IAudioInfo>().SingleInstance();
             ContainerBuilder.RegisterType<FakeMidi>().AsSelf().As<IMidi>().SingleInstance();
             ContainerBuilder.RegisterType<FakeDialogManager>().AsSelf().As<IDialogManager>().SingleInstance();
@@ -40,11 +42,6 @@ namespace Rendaro.Tests
         public T Resolve<T>()
         {
             return Container.Resolve<T>();
-        }
-
-        public void RegisterAssembly(Type type)
-        {
-            RegisterAssemblyTypes(type.Assembly);
         }
     }
 
