@@ -132,7 +132,10 @@ namespace Rendaro.Tests
         [Fact]
         public void Settings_are_kept_per_type_across_a_restart()
         {
-            var settingsManager = new TestBootstrapper().Resolve<SettingsManager>();
+            var bootstrapper = new TestBootstrapper();
+            // The library makes the Rendaro folder, as at the program's start.
+            bootstrapper.Resolve<Library>();
+            var settingsManager = bootstrapper.Resolve<SettingsManager>();
             settingsManager.UpdateSettings(new FirstSettings { Value = "old" });
             settingsManager.UpdateSettings(new SecondSettings { Number = 7 });
             settingsManager.UpdateSettings(new FirstSettings { Value = "new" });
