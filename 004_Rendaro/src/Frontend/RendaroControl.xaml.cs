@@ -1,6 +1,7 @@
 namespace Rendaro.Frontend
 {
     using System;
+    using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
     using Rendaro.Frontend.Messages;
@@ -87,7 +88,10 @@ namespace Rendaro.Frontend
 
                 // A WPF element can have only one logical parent. Any live view still hosting the
                 // root patch control is disposed before a new one is built around it.
-                var existingLiveView = rootPatchControl.Parent as Frontend.Views.LiveView;
+                DependencyObject parent = rootPatchControl.Parent;
+                while (parent != null && !(parent is Frontend.Views.LiveView))
+                    parent = LogicalTreeHelper.GetParent(parent);
+                var existingLiveView = parent as Frontend.Views.LiveView;
 
                 if (existingLiveView != null)
                 {

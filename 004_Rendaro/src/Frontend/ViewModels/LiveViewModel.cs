@@ -132,6 +132,7 @@ namespace Rendaro.Frontend.ViewModels
 			// can be released.
 			_logger.NewLogMessage -= OnLogMessage;
 			PatchControl = null;
+			OnPropertyChanged("PatchControl");
 		}
 	}
 }
