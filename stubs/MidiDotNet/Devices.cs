@@ -131,9 +131,9 @@ namespace MidiDotNet
         }
     }
 
-    public class NoteOnMessage
+    public abstract class NoteMessage
     {
-        public NoteOnMessage(int channel, int pitch, int velocity)
+        protected NoteMessage(int channel, int pitch, int velocity)
         {
             Channel = channel;
             Pitch = pitch;
@@ -145,18 +145,18 @@ namespace MidiDotNet
         public int Velocity { get; private set; }
     }
 
-    public class NoteOffMessage
+    public class NoteOnMessage : NoteMessage
     {
-        public NoteOffMessage(int channel, int pitch, int velocity)
+        public NoteOnMessage(int channel, int pitch, int velocity) : base(channel, pitch, velocity)
         {
-            Channel = channel;
-            Pitch = pitch;
-            Velocity = velocity;
         }
+    }
 
-        public int Channel { get; private set; }
-        public int Pitch { get; private set; }
-        public int Velocity { get; private set; }
+    public class NoteOffMessage : NoteMessage
+    {
+        public NoteOffMessage(int channel, int pitch, int velocity) : base(channel, pitch, velocity)
+        {
+        }
     }
 
     public class ControlChangeMessage

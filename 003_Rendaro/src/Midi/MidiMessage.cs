@@ -25,10 +25,13 @@ namespace Rendaro.Midi
         public int DeltaFrames { get; private set; }
     }
 
+    /// <summary>
+    /// A note-on or note-off: the pitch and how hard it is played or released.
+    /// </summary>
     [Doc]
-    public class NoteOnMessage : MidiMessage
+    public abstract class NoteMessage : MidiMessage
     {
-        public NoteOnMessage(Channel channel, Pitch pitch, int velocity, int deviceNumber = 0, int deltaFrames = 0)
+        protected NoteMessage(Channel channel, Pitch pitch, int velocity, int deviceNumber, int deltaFrames)
             : base(channel, deviceNumber, deltaFrames)
         {
             Pitch = pitch;
@@ -43,20 +46,21 @@ namespace Rendaro.Midi
     }
 
     [Doc]
-    public class NoteOffMessage : MidiMessage
+    public class NoteOnMessage : NoteMessage
+    {
+        public NoteOnMessage(Channel channel, Pitch pitch, int velocity, int deviceNumber = 0, int deltaFrames = 0)
+            : base(channel, pitch, velocity, deviceNumber, deltaFrames)
+        {
+        }
+    }
+
+    [Doc]
+    public class NoteOffMessage : NoteMessage
     {
         public NoteOffMessage(Channel channel, Pitch pitch, int velocity, int deviceNumber = 0, int deltaFrames = 0)
-            : base(channel, deviceNumber, deltaFrames)
+            : base(channel, pitch, velocity, deviceNumber, deltaFrames)
         {
-            Pitch = pitch;
-            Velocity = velocity;
         }
-
-        [Doc]
-        public Pitch Pitch { get; private set; }
-
-        [Doc]
-        public int Velocity { get; private set; }
     }
 
     [Doc]
