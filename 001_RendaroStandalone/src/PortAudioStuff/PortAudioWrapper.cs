@@ -76,35 +76,33 @@ namespace Rendaro.Standalone.PortAudioStuff
 
         public static IEnumerable<PortAudio.PaDeviceInfo> GetDevices()
         {
-            PortAudio.Check(PortAudio.Pa_Initialize());
-            try
-            {
-                var count = PortAudio.Check(PortAudio.Pa_GetDeviceCount());
-                return Enumerable.Range(0, count).Select(PortAudio.GetDeviceInfo).ToList();
-            }
-            finally
-            {
-                PortAudio.Pa_Terminate();
-            }
+            return Query(() => Enumerable.Range(0, PortAudio.Check(PortAudio.Pa_GetDeviceCount())).Select(PortAudio.GetDeviceInfo).ToList());
         }
 
         public static PortAudio.PaDeviceInfo GetDefaultInputDevice()
         {
-            return GetDevice(PortAudio.Pa_GetDefaultInputDevice);
+            return Query(() => GetDevice(PortAudio.Pa_GetDefaultInputDevice()));
         }
 
         public static PortAudio.PaDeviceInfo GetDefaultOutputDevice()
         {
-            return GetDevice(PortAudio.Pa_GetDefaultOutputDevice);
+            return Query(() => GetDevice(PortAudio.Pa_GetDefaultOutputDevice()));
         }
 
-        private static PortAudio.PaDeviceInfo GetDevice(Func<int> getIndex)
+        private static PortAudio.PaDeviceInfo GetDevice(int index)
+        {
+            return index == PortAudio.paNoDevice ? NoDevice : PortAudio.GetDeviceInfo(index);
+        }
+
+        /// <summary>
+        /// PortAudio answers only while initialized; the device infos are copied before it is left.
+        /// </summary>
+        private static T Query<T>(Func<T> query)
         {
             PortAudio.Check(PortAudio.Pa_Initialize());
             try
             {
-                var index = getIndex();
-                return index == PortAudio.paNoDevice ? NoDevice : PortAudio.GetDeviceInfo(index);
+                return query();
             }
             finally
             {

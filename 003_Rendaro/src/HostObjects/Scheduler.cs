@@ -26,7 +26,7 @@ namespace Rendaro.HostObjects
             List<ScheduleInfo> due;
             lock (_scheduled)
             {
-                due = _scheduled.Where(it => it.Start.Add(it.Duration) <= position).ToList();
+                due = _scheduled.Where(it => it.Due <= position).ToList();
                 _scheduled.RemoveAll(due.Contains);
             }
             foreach (var scheduleInfo in due)
@@ -50,16 +50,15 @@ namespace Rendaro.HostObjects
     {
         public ScheduleInfo(Patch patch, Position start, Position duration, Action action, bool removeWhenTransportHasStopped)
         {
-            Patch = patch;
-            Start = start;
-            Duration = duration;
+            Due = start.Add(duration);
             Action = action;
             RemoveWhenTransportHasStopped = removeWhenTransportHasStopped;
         }
 
-        public Patch Patch { get; private set; }
-        public Position Start { get; private set; }
-        public Position Duration { get; private set; }
+        /// <summary>
+        /// The song position at which the action runs.
+        /// </summary>
+        public Position Due { get; private set; }
         public Action Action { get; private set; }
         public bool RemoveWhenTransportHasStopped { get; private set; }
     }

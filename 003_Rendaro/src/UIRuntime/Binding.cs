@@ -98,10 +98,12 @@ namespace Rendaro.UIRuntime
         /// </summary>
         public bool TryTakeUserValue(out object value)
         {
-            value = _hasUserValue ? GetValue() : null;
-            var hasUserValue = _hasUserValue;
+            value = null;
+            if (!_hasUserValue)
+                return false;
             _hasUserValue = false;
-            return hasUserValue;
+            value = GetValue();
+            return true;
         }
 
         private void OnValueChanged()
