@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
 using Autofac;
 using Rendaro.EnsembleLibrary;
 using Utils.CtorSubstitution;
@@ -67,6 +71,16 @@ namespace Rendaro.Tests
 
             Assert.Equal(new[] { "string hello", "comparable hello" }, receiver.Received);
             Assert.Equal(new object[] { "hello" }, bootstrapper.Resolve<MessageProbe>().Received);
+        }
+
+        [Theory]
+        [InlineData("Mvvm")]
+        [InlineData("Rendaro.Core")]
+        public void Default_styles_lie_where_WPF_looks_for_them(string assemblyName)
+        {
+            var assembly = Assembly.Load(assemblyName);
+            using (var reader = new ResourceReader(assembly.GetManifestResourceStream(assemblyName + ".g.resources")))
+                Assert.Contains("themes/generic.baml", reader.Cast<DictionaryEntry>().Select(it => (string)it.Key));
         }
     }
 }
