@@ -80,7 +80,8 @@ namespace Rendaro.OnlineDebugging.ViewModels
                 typeof(Microsoft.CSharp.RuntimeBinder.Binder).Assembly.Location,
 
                 // And this assembly 
-                this.GetType().Assembly.Location
+                this.GetType().Assembly.Location,
+                typeof(Rendaro.HostObjects.Patch).Assembly.Location
             }.ForEach(it => cp.ReferencedAssemblies.Add(it));
 			
 			cp.GenerateExecutable = false;
