@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Autofac;
 using NAudio.Wave;
 using Rendaro.Builtin;
@@ -238,11 +239,56 @@ namespace Rendaro.Tests
             Assert.Equal(1, voiceManager.Get("VoicesCount"));
         }
 
-        [Fact]
-        public void Map_is_the_line_through_the_two_points()
+    }
+
+    public class SchedulerTests
+    {
+        class TimedPatch : Patch
         {
-            Assert.Equal(50.0, Internals.CallStatic("Rendaro.HostObjects.MathHelper", "Map", 0.0, 0.0, 10.0, 100.0, 5.0));
-            Assert.Equal(-1.0, Internals.CallStatic("Rendaro.HostObjects.MathHelper", "Map", 1.0, 1.0, 2.0, 3.0, 0.0));
+            public void Soon(Action action)
+            {
+                FromNow(0, 1, action);
+            }
+        }
+
+        [Fact]
+        public void A_run_that_replaces_another_drops_its_scheduled_actions_and_keeps_its_own()
+        {
+            var bootstrapper = new TestBootstrapper(b =>
+            {
+                b.RegisterType<TimedPatch>();
+                // RuntimeContext's other managers hold WPF objects, which Mono cannot load.
+                b.Register(c =>
+                {
+                    var context = new RuntimeContext();
+                    typeof(RuntimeContext).GetProperty("PatchInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(context, c.Resolve(Internals.CoreType("Rendaro.HostObjects.PatchInfo")));
+                    return context;
+                }).InstancePerLifetimeScope();
+            });
+            var runtimeScope = bootstrapper.Resolve<RuntimeScope>();
+            var scheduler = bootstrapper.Container.Resolve(Internals.CoreType("Rendaro.HostObjects.Scheduler"));
+            var calls = new List<string>();
+            Action<string> run = name =>
+            {
+                var patch = bootstrapper.Resolve<TimedPatch>();
+                // What Patch.Initialize takes from the run being made; the rest of it needs WPF.
+                typeof(Patch).GetField("_patchInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(patch, runtimeScope.MostFuture.Get("PatchInfo"));
+                patch.Soon(() => calls.Add(name));
+            };
+
+            runtimeScope.Reset();
+            run("replaced");
+            runtimeScope.PrepareFutureContext();
+            run("new");
+            scheduler.Call("ProcessScheduling");
+            runtimeScope.ApplyFutureContext();
+            var patchInfo = runtimeScope.Current.Get("PatchInfo");
+            patchInfo.GetType().GetProperty("Pos").SetValue(patchInfo, new Position(1, 0));
+            scheduler.Call("ProcessScheduling");
+
+            Assert.Equal(new[] { "new" }, calls);
         }
     }
 

@@ -61,6 +61,11 @@ namespace Rendaro.HostObjects
 			_registerPatch = registerPatch;
 		}
 
+		internal PatchInfo PatchInfo
+		{
+			get { return _patchInfo; }
+		}
+
 		internal void Initialize()
 		{
 			// All per-run services are taken from MostFuture at this point rather than in the

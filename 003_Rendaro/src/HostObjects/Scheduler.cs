@@ -22,11 +22,15 @@ namespace Rendaro.HostObjects
 
         public void ProcessScheduling()
         {
-            var position = _runtimeScope.Current.PatchInfo.Pos;
+            var patchInfo = _runtimeScope.Current.PatchInfo;
+            var preparedPatchInfo = _runtimeScope.MostFuture.PatchInfo;
             List<ScheduleInfo> due;
             lock (_scheduled)
             {
-                due = _scheduled.Where(it => it.Due <= position).ToList();
+                // A run that replaced the scheduling patch's run drops its actions; those of a run
+                // still being prepared wait until it is current.
+                _scheduled.RemoveAll(it => it.Patch.PatchInfo != patchInfo && it.Patch.PatchInfo != preparedPatchInfo);
+                due = _scheduled.Where(it => it.Patch.PatchInfo == patchInfo && it.Due <= patchInfo.Pos).ToList();
                 _scheduled.RemoveAll(due.Contains);
             }
             foreach (var scheduleInfo in due)
@@ -50,11 +54,13 @@ namespace Rendaro.HostObjects
     {
         public ScheduleInfo(Patch patch, Position start, Position duration, Action action, bool removeWhenTransportHasStopped)
         {
+            Patch = patch;
             Due = start.Add(duration);
             Action = action;
             RemoveWhenTransportHasStopped = removeWhenTransportHasStopped;
         }
 
+        public Patch Patch { get; private set; }
         /// <summary>
         /// The song position at which the action runs.
         /// </summary>

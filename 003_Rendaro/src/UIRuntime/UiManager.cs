@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
+using Rendaro.AudioMidi;
 
 namespace Rendaro.UIRuntime
 {
@@ -12,6 +13,7 @@ namespace Rendaro.UIRuntime
     public sealed class UiManager
     {
         private readonly List<Binding> _bindings = new List<Binding>();
+        private readonly RuntimeInfo _runtimeInfo;
         private Dispatcher _dispatcher;
         private int _refreshPending;
 
@@ -42,6 +44,7 @@ namespace Rendaro.UIRuntime
             _dispatcher.BeginInvoke(new Action(() =>
             {
                 _refreshPending = 0;
+                _runtimeInfo.StartUiPerformanceMeasure();
                 List<Binding> bindings;
                 lock (_bindings)
                     bindings = _bindings.ToList();
@@ -56,6 +59,7 @@ namespace Rendaro.UIRuntime
                     else if (binding.Backend.CanGetValue)
                         binding.Frontend.SetValue(binding.Backend.GetValue(binding.Index));
                 }
+                _runtimeInfo.StopUiPerformanceMeasure();
             }));
         }
 
