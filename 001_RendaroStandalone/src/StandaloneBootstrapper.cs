@@ -5,6 +5,7 @@ using Mvvm;
 using NLog;
 using Rendaro.AudioMidi;
 using Rendaro.Frontend;
+using Rendaro.Recording;
 using Rendaro.Standalone.MidiDotNetStuff;
 using Rendaro.Standalone.PortAudioStuff;
 using Rendaro.Standalone.ViewModels;
@@ -39,6 +40,8 @@ namespace Rendaro.Standalone
             app.Exit += (s, e) =>
             {
                 Container.Resolve<PortAudioEngine>().Dispose();
+                // Closing the take writes its sizes into the WAV header.
+                Container.Resolve<AudioRecorder>().Dispose();
                 Container.Resolve<DotNetMidi>().Dispose();
             };
         }

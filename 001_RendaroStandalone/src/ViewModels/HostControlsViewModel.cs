@@ -32,7 +32,9 @@ namespace Rendaro.Standalone.ViewModels
                 Owner = Application.Current.MainWindow
             };
             settings.CloseRequest = window.Close;
-            window.ShowDialog();
+            // Not modal: the questions and errors the settings show in the main window must stay
+            // answerable.
+            window.Show();
         }
 
         public void Play()

@@ -51,13 +51,19 @@ namespace Rendaro.Frontend.ViewModels
 			// refreshed.
 			this.EnsembleBrowser.PropertyChanged += (s, e) => InvokePropertiesChanged();
 			_documentManager.DirtyDocumentsChanged += InvokePropertiesChanged;
-			_documentManager.DocumentDiscarded += DocumentDiscarded;
 			MenuItems = menuItemRegistrar.MenuItems.Select(it => new ElementWrapper<UIElement>(it())).ToList();
 			
 			// Both dialogs are created once and reused, so each reopens with the folder and name
 			// chosen last time.
 			_openSessionDialog = new OpenFileDialog { InitialDirectory = env.PatchPath, Multiselect = false, DefaultExt = ".session", Filter = "Rendaro Sessions (.session)|*.session" };
 			_saveSessionDialog = new SaveFileDialog { InitialDirectory = env.PatchPath, DefaultExt = ".session", Filter = "Rendaro Sessions (.session)|*.session" };
+		}
+
+		private void Ctor()
+		{
+			// Subscribed after substitution has made the editor host, so its cache forgets a
+			// discarded view before the document is shown again.
+			_documentManager.DocumentDiscarded += DocumentDiscarded;
 		}
 
 		public event MessageEventHandler SendMessage;
