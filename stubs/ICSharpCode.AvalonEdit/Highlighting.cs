@@ -1,5 +1,5 @@
 // Stand-in for AvalonEdit's highlighting registry and its .xshd loader: definitions are kept by
-// name and read for their name.
+// name, and the loader reads no colors from them.
 using System;
 using System.Collections.Generic;
 using System.Xml;
@@ -8,7 +8,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 {
     public interface IHighlightingDefinition
     {
-        string Name { get; }
     }
 
     public class HighlightingManager
@@ -47,17 +46,11 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
         public static IHighlightingDefinition Load(XmlReader reader, HighlightingManager manager)
         {
             reader.MoveToContent();
-            return new HighlightingDefinition(reader.GetAttribute("name"));
+            return new HighlightingDefinition();
         }
 
         private class HighlightingDefinition : IHighlightingDefinition
         {
-            public HighlightingDefinition(string name)
-            {
-                Name = name;
-            }
-
-            public string Name { get; private set; }
         }
     }
 }

@@ -51,9 +51,7 @@ namespace PortAudioSharp
 
         public enum PaStreamCallbackResult
         {
-            paContinue = 0,
-            paComplete = 1,
-            paAbort = 2
+            paContinue = 0
         }
 
         public const int paNoDevice = -1;

@@ -1,3 +1,4 @@
+// Part of the RazorEngine stand-in (see Razor.cs): the base class of the compiled templates.
 using System;
 using System.Dynamic;
 using System.IO;
@@ -15,7 +16,7 @@ namespace RazorEngine.Templating
 
         public dynamic Model { get; private set; }
 
-        internal string Run(TemplateService templateService, object model)
+        internal string Run(object model)
         {
             _output = new StringBuilder();
             // Wrapped, because the binder of a dynamic call sees no members of another assembly's
@@ -50,11 +51,6 @@ namespace RazorEngine.Templating
             if (value == null)
                 return;
             writer.Write(value is RawString ? value.ToString() : WebUtility.HtmlEncode(value.ToString()));
-        }
-
-        public static void WriteLiteralTo(TextWriter writer, string literal)
-        {
-            writer.Write(literal);
         }
 
         /// <summary>

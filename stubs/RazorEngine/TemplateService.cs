@@ -1,3 +1,4 @@
+// Part of the RazorEngine stand-in (see Razor.cs): compiles each template once and runs it.
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -11,21 +12,15 @@ namespace RazorEngine.Templating
 {
     public interface ITemplateResolver
     {
-        string Resolve(string name);
     }
 
+    /// <summary>
+    /// Parse is handed each template whole, so nothing is resolved.
+    /// </summary>
     public class DelegateTemplateResolver : ITemplateResolver
     {
-        private readonly Func<string, string> _resolver;
-
         public DelegateTemplateResolver(Func<string, string> resolver)
         {
-            _resolver = resolver;
-        }
-
-        public string Resolve(string name)
-        {
-            return _resolver(name);
         }
     }
 
@@ -35,10 +30,7 @@ namespace RazorEngine.Templating
 
         public TemplateService(TemplateServiceConfiguration configuration)
         {
-            Configuration = configuration;
         }
-
-        public TemplateServiceConfiguration Configuration { get; private set; }
 
         public string Parse(string template, object model)
         {
@@ -47,7 +39,7 @@ namespace RazorEngine.Templating
                 _compiledTemplates[template] = templateType = Compile(template);
 
             var instance = (TemplateBase)Activator.CreateInstance(templateType);
-            return instance.Run(this, model);
+            return instance.Run(model);
         }
 
         private static Type Compile(string template)

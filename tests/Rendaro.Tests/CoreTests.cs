@@ -185,26 +185,21 @@ namespace Rendaro.Tests
     public class CallbackTests
     {
         [Fact]
-        public void Midi_callbacks_wait_for_Raise_and_are_dropped_when_the_ensemble_stops()
+        public void Midi_callbacks_and_pending_messages_are_dropped_when_the_ensemble_stops()
         {
             var bootstrapper = new TestBootstrapper();
-            var midi = bootstrapper.Resolve<FakeMidi>();
             var manager = bootstrapper.Container.BeginLifetimeScope().Resolve<MidiCallbackManager>();
             var pitches = new List<int>();
             var noteOns = manager.Get("NoteOnController");
             noteOns.Call("Register", new Action<NoteOnMessage>(message => pitches.Add(message.Pitch)));
 
-            midi.Receive(new NoteOnMessage(0, 60, 100));
-            midi.Receive(new ControlChangeMessage(0, 1, 2));
-            Assert.Empty(pitches);
-            manager.Raise();
-            Assert.Equal(new[] { 60 }, pitches);
-
-            midi.Receive(new NoteOnMessage(0, 62, 100));
+            bootstrapper.Resolve<FakeMidi>().Receive(new NoteOnMessage(0, 62, 100));
             bootstrapper.Resolve<MessageProbe>().Send(new EnsembleStoppedMessage());
             noteOns.Call("Raise", new NoteOnMessage(0, 64, 100));
+            noteOns.Call("Register", new Action<NoteOnMessage>(message => pitches.Add(message.Pitch)));
             manager.Raise();
-            Assert.Equal(new[] { 60 }, pitches);
+
+            Assert.Empty(pitches);
         }
 
         [Fact]

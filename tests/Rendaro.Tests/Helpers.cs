@@ -24,6 +24,8 @@ namespace Rendaro.Tests
         {
             if (programType != null)
                 RegisterAssemblyTypes(programType.Assembly);
+            // Env puts the Rendaro folder in the user's documents: the tests keep theirs apart.
+            ContainerBuilder.Register(c => TestFolders.TemporaryEnv()).SingleInstance();
             ContainerBuilder.RegisterType<FakeAudioInfo>().As<IAudioInfo>().SingleInstance();
             ContainerBuilder.RegisterType<FakeMidi>().AsSelf().As<IMidi>().SingleInstance();
             ContainerBuilder.RegisterType<FakeDialogManager>().AsSelf().As<IDialogManager>().SingleInstance();
@@ -138,6 +140,18 @@ namespace Rendaro.Tests
 
     static class TestFolders
     {
+        /// <summary>
+        /// Env's folders, moved into the temporary folder's Rendaro.Tests.
+        /// </summary>
+        public static Env TemporaryEnv()
+        {
+            var env = new Env();
+            var root = Path.Combine(Path.GetTempPath(), "Rendaro.Tests");
+            foreach (var property in typeof(Env).GetProperties())
+                property.SetValue(env, property.Name == "RootPath" ? root : Path.Combine(root, Path.GetFileName((string)property.GetValue(env))));
+            return env;
+        }
+
         /// <summary>
         /// A new, empty folder inside the library.
         /// </summary>

@@ -38,8 +38,8 @@ namespace Rendaro.Tests
             midi.UseDefaults();
             var manager = _bootstrapper.Container.BeginLifetimeScope().Resolve<MidiCallbackManager>();
             var received = new List<string>();
-            manager.Get("NoteOnController").Call("Register", new Action<NoteOnMessage>(it => received.Add("on " + it.Channel + " " + it.Pitch + " " + it.Velocity)));
-            manager.Get("NoteOffController").Call("Register", new Action<NoteOffMessage>(it => received.Add("off " + it.Channel + " " + it.Pitch)));
+            manager.Get("NoteOnController").Call("Register", new Action<NoteOnMessage>(it => received.Add("on " + (int)it.Channel + " " + it.Pitch + " " + it.Velocity)));
+            manager.Get("NoteOffController").Call("Register", new Action<NoteOffMessage>(it => received.Add("off " + (int)it.Channel + " " + it.Pitch)));
 
             midi.SendMidiMessage(new NoteOnMessage(1, 60, 100));
             midi.SendMidiMessage(new NoteOnMessage(2, 64, 90));

@@ -29,42 +29,5 @@ namespace Rendaro.Midi
         {
             return channel.Value;
         }
-
-        public override bool Equals(object obj)
-        {
-            if (obj == null || this.GetType() != obj.GetType())
-            {
-                return false;
-            }
-
-            return this.Value == ((Channel)obj).Value;
-        }
-
-        public override int GetHashCode()
-        {
-            return this.Value.GetHashCode();
-        }
-
-        [Doc]
-        public static bool operator ==(Channel x, Channel y)
-        {
-            if (ReferenceEquals(x, null))
-            {
-                return ReferenceEquals(y, null);
-            }
-
-            return x.Equals(y);
-        }
-
-        [Doc]
-        public static bool operator !=(Channel x, Channel y)
-        {
-            return !(x == y);
-        }
-
-        public override string ToString()
-        {
-            return this.Value.ToString();
-        }
     }
 }
