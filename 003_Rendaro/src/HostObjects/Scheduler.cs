@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Rendaro.Messages;
 
 namespace Rendaro.HostObjects
@@ -24,15 +23,21 @@ namespace Rendaro.HostObjects
         {
             var patchInfo = _runtimeScope.Current.PatchInfo;
             var preparedPatchInfo = _runtimeScope.MostFuture.PatchInfo;
-            List<ScheduleInfo> due;
+            var position = patchInfo.Pos;
+            var due = new List<ScheduleInfo>();
             lock (_scheduled)
-            {
-                // A run that replaced the scheduling patch's run drops its actions; those of a run
-                // still being prepared wait until it is current.
-                _scheduled.RemoveAll(it => it.Patch.PatchInfo != patchInfo && it.Patch.PatchInfo != preparedPatchInfo);
-                due = _scheduled.Where(it => it.Patch.PatchInfo == patchInfo && it.Due <= patchInfo.Pos).ToList();
-                _scheduled.RemoveAll(due.Contains);
-            }
+                _scheduled.RemoveAll(it =>
+                {
+                    var schedulingPatchInfo = it.Patch.PatchInfo;
+                    if (schedulingPatchInfo == patchInfo && it.Due <= position)
+                    {
+                        due.Add(it);
+                        return true;
+                    }
+                    // A run that replaced the scheduling patch's run drops its actions; those of a
+                    // run still being prepared wait until it is current.
+                    return schedulingPatchInfo != patchInfo && schedulingPatchInfo != preparedPatchInfo;
+                });
             foreach (var scheduleInfo in due)
                 scheduleInfo.Action();
         }
