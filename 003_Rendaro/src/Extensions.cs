@@ -80,6 +80,8 @@ namespace Rendaro
                     // Reached when the digits overflow an int.
                     return false;
                 }
+                else
+                    return false;
             }
             return false;
         }

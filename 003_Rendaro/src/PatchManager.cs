@@ -62,7 +62,7 @@ namespace Rendaro
             Control rootPatchControl = CreatePatchControl(metaPatch);
 
             int i = 0;
-            SetupPatchPanels(metaPatch, ref i);
+            SetupPatchPanels(metaPatch, i);
 
             RootPatch = rootPatch;
             RootPatchControl = rootPatchControl;
@@ -84,7 +84,7 @@ namespace Rendaro
             _patches.Add(metaPatch);
         }
 
-        private void SetupPatchPanels(MetaPatch metaPatch, ref int i)
+        private void SetupPatchPanels(MetaPatch metaPatch, int i)
         {
             i++;
             if (i > 100) throw new Exception("Maximum patch panel nesting reached (circular patch panels?).");
@@ -96,7 +96,7 @@ namespace Rendaro
                 patchPanelPatch.PatchControl = CreatePatchControl(patchPanelPatch);
                 patchPanel.PatchControl = patchPanelPatch.PatchControl;
 
-                SetupPatchPanels(patchPanelPatch, ref i);
+                SetupPatchPanels(patchPanelPatch, i);
             }
         }
 

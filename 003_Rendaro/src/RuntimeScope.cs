@@ -64,7 +64,8 @@ namespace Rendaro
 
         public void DiscardFutureContext()
         {
-            // The dropped scope is released here without being disposed.
+            if (_futureScope != null)
+                _futureScope.Dispose();
             _futureScope = null;
             MostFuture = Current;
             Future = null;

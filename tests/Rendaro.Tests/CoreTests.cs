@@ -203,6 +203,24 @@ namespace Rendaro.Tests
         }
 
         [Fact]
+        public void A_message_that_arrives_while_callbacks_run_waits_for_the_next_Raise()
+        {
+            var bootstrapper = new TestBootstrapper();
+            var midi = bootstrapper.Resolve<FakeMidi>();
+            var manager = bootstrapper.Container.BeginLifetimeScope().Resolve<MidiCallbackManager>();
+            var pitches = new List<int>();
+            manager.Get("NoteOnController").Call("Register", new Action<NoteOnMessage>(message => midi.Receive(new NoteOffMessage(0, message.Pitch, 0))));
+            manager.Get("NoteOffController").Call("Register", new Action<NoteOffMessage>(message => pitches.Add(message.Pitch)));
+
+            midi.Receive(new NoteOnMessage(0, 62, 100));
+            manager.Raise();
+            Assert.Empty(pitches);
+            manager.Raise();
+
+            Assert.Equal(new[] { 62 }, pitches);
+        }
+
+        [Fact]
         public void A_stopped_callback_is_not_called_again()
         {
             var controller = new CallbackController();
@@ -244,46 +262,112 @@ namespace Rendaro.Tests
             {
                 FromNow(0, 1, action);
             }
+
+            public void PlayOn(int device)
+            {
+                NoteOnOff(60, new Position(0, 1), 0, 100, device);
+            }
+
+            public bool AtNote(double note)
+            {
+                return IsAtNote(note);
+            }
+        }
+
+        readonly TestBootstrapper _bootstrapper = new TestBootstrapper(b =>
+        {
+            b.RegisterType<TimedPatch>();
+            // RuntimeContext's other managers hold WPF objects, which Mono cannot load.
+            b.Register(c =>
+            {
+                var context = new RuntimeContext();
+                typeof(RuntimeContext).GetProperty("PatchInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(context, c.Resolve(Internals.CoreType("Rendaro.HostObjects.PatchInfo")));
+                return context;
+            }).InstancePerLifetimeScope();
+        });
+
+        RuntimeScope RuntimeScope
+        {
+            get { return _bootstrapper.Resolve<RuntimeScope>(); }
+        }
+
+        object Scheduler
+        {
+            get { return _bootstrapper.Container.Resolve(Internals.CoreType("Rendaro.HostObjects.Scheduler")); }
+        }
+
+        TimedPatch NewPatch()
+        {
+            var patch = _bootstrapper.Resolve<TimedPatch>();
+            // What Patch.Initialize takes from the run being made; the rest of it needs WPF.
+            typeof(Patch).GetField("_patchInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(patch, RuntimeScope.MostFuture.Get("PatchInfo"));
+            return patch;
+        }
+
+        void SetCurrent(string property, object value)
+        {
+            var patchInfo = RuntimeScope.Current.Get("PatchInfo");
+            patchInfo.GetType().GetProperty(property).SetValue(patchInfo, value);
         }
 
         [Fact]
         public void A_run_that_replaces_another_drops_its_scheduled_actions_and_keeps_its_own()
         {
-            var bootstrapper = new TestBootstrapper(b =>
-            {
-                b.RegisterType<TimedPatch>();
-                // RuntimeContext's other managers hold WPF objects, which Mono cannot load.
-                b.Register(c =>
-                {
-                    var context = new RuntimeContext();
-                    typeof(RuntimeContext).GetProperty("PatchInfo", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(context, c.Resolve(Internals.CoreType("Rendaro.HostObjects.PatchInfo")));
-                    return context;
-                }).InstancePerLifetimeScope();
-            });
-            var runtimeScope = bootstrapper.Resolve<RuntimeScope>();
-            var scheduler = bootstrapper.Container.Resolve(Internals.CoreType("Rendaro.HostObjects.Scheduler"));
             var calls = new List<string>();
-            Action<string> run = name =>
-            {
-                var patch = bootstrapper.Resolve<TimedPatch>();
-                // What Patch.Initialize takes from the run being made; the rest of it needs WPF.
-                typeof(Patch).GetField("_patchInfo", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .SetValue(patch, runtimeScope.MostFuture.Get("PatchInfo"));
-                patch.Soon(() => calls.Add(name));
-            };
+            Action<string> run = name => NewPatch().Soon(() => calls.Add(name));
 
-            runtimeScope.Reset();
+            RuntimeScope.Reset();
             run("replaced");
-            runtimeScope.PrepareFutureContext();
+            RuntimeScope.PrepareFutureContext();
             run("new");
-            scheduler.Call("ProcessScheduling");
-            runtimeScope.ApplyFutureContext();
-            var patchInfo = runtimeScope.Current.Get("PatchInfo");
-            patchInfo.GetType().GetProperty("Pos").SetValue(patchInfo, new Position(1, 0));
-            scheduler.Call("ProcessScheduling");
+            Scheduler.Call("ProcessScheduling");
+            RuntimeScope.ApplyFutureContext();
+            SetCurrent("Pos", new Position(1, 0));
+            Scheduler.Call("ProcessScheduling");
 
             Assert.Equal(new[] { "new" }, calls);
+        }
+
+        [Fact]
+        public void NoteOnOff_ends_the_note_on_the_device_it_began_on()
+        {
+            RuntimeScope.Reset();
+            NewPatch().PlayOn(2);
+            SetCurrent("Pos", new Position(1, 0));
+            Scheduler.Call("ProcessScheduling");
+
+            Assert.Equal(new[] { "NoteOnMessage 2", "NoteOffMessage 2" }, _bootstrapper.Resolve<FakeMidi>().Sent.Select(it => it.GetType().Name + " " + it.DeviceNumber));
+        }
+
+        [Fact]
+        public void A_note_hits_once_also_in_the_block_that_crosses_a_quarter()
+        {
+            RuntimeScope.Reset();
+            var patch = NewPatch();
+            SetCurrent("IsPlaying", true);
+            SetCurrent("Ppq", 3.99);
+            SetCurrent("NextPpq", 4.01);
+            Assert.True(patch.AtNote(0));
+
+            SetCurrent("Ppq", 4.01);
+            SetCurrent("NextPpq", 4.03);
+            Assert.False(patch.AtNote(0));
+        }
+    }
+
+    public class BindingTests
+    {
+        [Fact]
+        public void An_endpoint_bound_to_an_action_has_no_value_to_read()
+        {
+            var wrappers = Array.CreateInstance(Internals.CoreType("Rendaro.FieldAndPropWrapper"), 1);
+            wrappers.SetValue(Internals.New("Rendaro.FieldAndPropWrapper", "Hit", typeof(Action), false, new Func<int?, object>(i => new Action(() => { })), null), 0);
+            var endpoint = (UIRuntime.BackendBindingEndpoint)Internals.New("Rendaro.UIRuntime.BackendBindingEndpoint", wrappers);
+
+            Assert.True(endpoint.IsAction);
+            Assert.Null(endpoint.GetValue(null));
         }
     }
 
@@ -308,9 +392,9 @@ namespace Rendaro.Tests
 
     public class SampleTests
     {
-        static SampleBufferInternal Load(WaveFormat format, short[] samples)
+        static SampleBufferInternal Load(WaveFormat format, short[] samples, string extension = ".wav")
         {
-            var fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+            var fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
             using (var writer = new WaveFileWriter(fileName, format))
                 writer.WriteSamples(samples, 0, samples.Length);
             SampleBufferInternal loaded = null;
@@ -330,6 +414,9 @@ namespace Rendaro.Tests
             Assert.Equal(2, stereo.Channels);
             Assert.Equal(new[] { 0.5, 0.25 }, stereo.Get("Buffer1"));
             Assert.Equal(new[] { -0.5, -0.25 }, stereo.Get("Buffer2"));
+
+            var upperCase = Load(new WaveFormat(44100, 16, 1), new short[] { 16384 }, ".WAV");
+            Assert.Equal(new[] { 0.5 }, upperCase.Get("Buffer1"));
         }
     }
 }

@@ -57,7 +57,15 @@ namespace Rendaro.Tests
 
     class FakeMidi : MidiBase
     {
+        public readonly List<MidiMessage> Sent = new List<MidiMessage>();
+
         public override event Action<MidiMessage> OnMessage;
+
+        public override void SendMidiMessage(MidiMessage message)
+        {
+            Sent.Add(message);
+            base.SendMidiMessage(message);
+        }
 
         public void Receive(MidiMessage message)
         {

@@ -60,7 +60,7 @@ namespace Rendaro.Builtin
 
 				float[] floats;
 				WaveStream mp3;
-				if (Path.GetExtension(_fileName) == ".wav")
+				if (string.Equals(Path.GetExtension(_fileName), ".wav", StringComparison.OrdinalIgnoreCase))
 					mp3 = new WaveFileReader(_fileName);
 				else
 					mp3 = new Mp3FileReader(_fileName);

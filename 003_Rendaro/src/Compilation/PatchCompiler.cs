@@ -33,6 +33,7 @@ namespace Rendaro.Compilation
 				Directory.CreateDirectory(_outputDirectory);
 
 			CleanupAssemblyFiles();
+			AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(it => it.FullName == args.Name);
 		}
 
 
@@ -41,7 +42,6 @@ namespace Rendaro.Compilation
 
 		public PatchCompiler()
 		{
-			AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(it => it.FullName == args.Name);
 		}
 
 
@@ -82,7 +82,7 @@ namespace Rendaro.Compilation
 			var codeDomProvider = new CSharpCodeProvider(new Dictionary<string, string> { { "CompilerVersion", "v4.0" } });
 			var compilerParameters = new CompilerParameters();
 
-			var vp = string.Format("{0}.{1}.{2}", Environment.Version.Major, Environment.Version.MajorRevision, Environment.Version.Build);
+			var vp = string.Format("{0}.{1}.{2}", Environment.Version.Major, Environment.Version.Minor, Environment.Version.Build);
 			var wpfBuildInLocation = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}\WPF", vp);
 			var netfwLibLocation = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}", vp);
 
@@ -106,8 +106,8 @@ namespace Rendaro.Compilation
 			compilerParameters.OutputAssembly = Path.Combine(_outputDirectory, PatchCompilationInfo.DynamicAssemblyCountingName + _patchCompilationInfo.CountingSuffix + ".dll");
 			compilerParameters.TreatWarningsAsErrors = false;
 			compilerParameters.CompilerOptions = string.Format("/lib:{0}", wpfBuildInLocation);
-			compilerParameters.CompilerOptions = string.Format("/lib:{0}", netfwLibLocation);
-			compilerParameters.CompilerOptions = "/optimize+";
+			compilerParameters.CompilerOptions += string.Format(" /lib:{0}", netfwLibLocation);
+			compilerParameters.CompilerOptions += " /optimize+";
 			compilerParameters.IncludeDebugInformation = false;            
 
 			var compilerResults = codeDomProvider.CompileAssemblyFromFile(compilerParameters, pcp.SourceCodeFiles.Select(it => it.TempFileName).ToArray());
@@ -130,9 +130,11 @@ namespace Rendaro.Compilation
 				foreach (var sc in pcp.SourceCodeFiles)
 					errors += File.ReadAllLines(sc.TempFileName).SkipWhile(string.IsNullOrWhiteSpace).Select((it, i) => (i + 1) + "  " + it).Aggregate("\r\n" + sc.ClassName + ":", (a, b) => a + "\r\n" + b);
 
+				pcp.SourceCodeFiles.ForEach(it => File.Delete(it.TempFileName));
 				throw new Exception(errors);
 			}
 
+			pcp.SourceCodeFiles.ForEach(it => File.Delete(it.TempFileName));
 			return compilerResults.CompiledAssembly;
 		}
 
@@ -167,7 +169,7 @@ namespace Rendaro.Compilation
 			xDocument.Descendants().Attributes().Where(it => it.Value.StartsWith("$")).ForEach(it => { it.Value = "{uiRuntime:UiBindingMarkupExtension " + it.Value.Substring(1) + "}"; });
 
 			var c = (Control)XamlReader.Parse(xDocument.ToString());
-			_xamlCache[xaml] = () => (Control)Activator.CreateInstance(c.GetType());
+			_xamlCache[xaml] = () => (Control)XamlReader.Parse(xDocument.ToString());
 
 			return c;
 		}

@@ -28,10 +28,11 @@ namespace Rendaro.HostObjects
 
             lock (_cache)
             {
-                foreach (var callback in _cache)
-                    callback();
-
+                // A callback stored by a handler during this loop waits for the next Raise.
+                var callbacks = _cache.ToArray();
                 _cache.Clear();
+                foreach (var callback in callbacks)
+                    callback();
             }
         }
 

@@ -207,9 +207,9 @@ namespace Rendaro.HostObjects
 		protected void NoteOnOff(int pitch, Position duration, int channel = 0, int velocity = 127, int midiDeviceNumber = -1)
 		{
 			_midi.SendMidiMessage(new NoteOnMessage((Channel) channel, (Pitch) pitch, (byte) velocity, midiDeviceNumber, _patchInfo.DeltaFrames));
-			// The NoteOff is scheduled relative to the song position at the time of this call. It
-			// is sent to the default device and not to midiDeviceNumber.
-			FromNow(duration, () => NoteOff(pitch, channel, velocity));
+			// The NoteOff is scheduled relative to the song position at the time of this call, for
+			// the same device as the NoteOn.
+			FromNow(duration, () => NoteOff(pitch, channel, velocity, midiDeviceNumber));
 		}
 
 		[Doc(Summary = "Sends a ControlChange midi message to the host. See here for the control value: http://www.indiana.edu/~emusic/cntrlnumb.html", Example = "CC(0, 20, 127")]
@@ -240,9 +240,9 @@ namespace Rendaro.HostObjects
 			var ppqToRecv = Ppq - (int) Ppq;
 			var nextPpqToRecv = NextPpq - (int) NextPpq;
 			// A block that wraps past a whole quarter has a next fraction smaller than its current
-			// one, so the range test fails in that block and the hit is found only by exact
-			// equality.
-			return IsPlaying && ((note > ppqToRecv && note < nextPpqToRecv) || note == ppqToRecv);
+			// one: there the note hits after the current fraction or before the next one.
+			var inBlock = nextPpqToRecv < ppqToRecv ? note > ppqToRecv || note < nextPpqToRecv : note > ppqToRecv && note < nextPpqToRecv;
+			return IsPlaying && (inBlock || note == ppqToRecv);
 		}
 
 		//---------------------------------------------------------------------- Random functions
@@ -345,15 +345,13 @@ namespace Rendaro.HostObjects
 		[Doc(Summary = "TODO: StopsWhenParentStops - Creates a new voice with the given callback and returns a CallbackControl for that voice. The voice is scheduled by the current sample rate.")]
 		protected Voice Voice(Action del, bool stopWhenParentStops = true)
 		{
-			// This overload and the hz overload do not pass stopWhenParentStops on, so the default
-			// applies.
-			return Voice(v => del());
+			return Voice(v => del(), stopWhenParentStops);
 		}
 
 		[Doc(Summary = "Creates a new voice with the given callback and returns a CallbackControl for that voice. The voice is scheduled by the given sample rate in Hz. Example: '400' means: The callback will run 400 times per second. If the sample rate is higher than the current autio sample rate, the autio smaple rate is used.")]
 		protected Voice Voice(double hz, Action del, bool stopWhenParentStops = true)
 		{
-			return Voice(hz, v => del());
+			return Voice(hz, v => del(), stopWhenParentStops);
 		}
 
 		[Doc(Summary = "Creates a new voice with the given callback and returns a CallbackControl for that voice. The voice is scheduled by the current sample rate. The CallbackControl is passed to the callback function so that it can be accessed from inside the callback.")]
@@ -361,7 +359,7 @@ namespace Rendaro.HostObjects
 		{
 			// A sample rate of 0 happens before the host has reported one. It falls back to 44100
 			// Hz so the voice still gets a usable rate.
-			return Voice(SampleRate == 0 ? 44100 : SampleRate, del);
+			return Voice(SampleRate == 0 ? 44100 : SampleRate, del, stopWhenParentStops);
 		}
 
 		[Doc(Summary = "Creates a new voice with the given callback and returns a CallbackControl for that voice. The voice is scheduled by the given sample rate. If the sample rate is higher than the current autio sample rate, the autio smaple rate is used. The CallbackControl is passed to the callback function so that it can be accessed from inside the callback.")]

@@ -69,10 +69,11 @@ namespace Rendaro.Logging {
                     }
                     // Dropped messages update neither the last message nor the counter.
                     _lastLogMessage = message.Item1;
-                    _logCounterForThisSecond++;
+                    Interlocked.Increment(ref _logCounterForThisSecond);
                     _logger.Info(message.Item1);
-                    if (NewLogMessage != null) {
-                        NewLogMessage(message.Item1);
+                    var newLogMessage = NewLogMessage;
+                    if (newLogMessage != null) {
+                        newLogMessage(message.Item1);
                     }
                 }
             }

@@ -20,9 +20,7 @@ namespace Rendaro.Recording
 
         public void Write(double[][] channelValues)
         {
-            // Fewer arrays than the configured channel count pass this check, but the inner loop
-            // still reads every configured channel index.
-            if (channelValues.Length > _channelCount) throw new Exception("Channel cound mismatch.");
+            if (channelValues.Length != _channelCount) throw new Exception("Channel cound mismatch.");
 
             // Every channel is assumed to hold as many samples as channel 0.
             var sampleCount = channelValues[0].Length;

@@ -19,10 +19,8 @@ namespace Rendaro.Recording
 
         public void Write(double[][] channelValues)
         {
-            if (channelValues.Length > _writers.Count) throw new Exception("Channel cound mismatch.");
+            if (channelValues.Length != _writers.Count) throw new Exception("Channel cound mismatch.");
 
-            // Only the channels supplied are written, so files for missing channels fall behind
-            // the others in length.
             for (var channelIndex = 0; channelIndex < channelValues.Length; channelIndex++)
             {
                 var channel = channelValues[channelIndex];

@@ -89,7 +89,7 @@ namespace Rendaro.UIRuntime
         /// <summary>
         /// Gets the value of the backend endpoint
         /// </summary>
-        public object GetValue(int? index) => !CanGetValue && !IsAction ? null : _getValueMethod(index);
+        public object GetValue(int? index) => !CanGetValue || IsAction ? null : _getValueMethod(index);
 
         /// <summary>
         /// Sets the value of the backend endpoint
