@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Autofac;
+using Autofac.Core;
 using Rendaro.EnsembleLibrary;
 using Rendaro.Frontend;
 using Rendaro.Frontend.EnsembleBrowserNew;
@@ -158,6 +160,15 @@ namespace Rendaro.Tests
             Assert.Equal(500, messages.Count);
             Assert.Equal("message 501", messages.First());
             Assert.Equal("message 2", messages.Last());
+        }
+
+        [Fact]
+        public void A_failed_run_reports_the_innermost_exception_that_has_no_inner_one()
+        {
+            var unwrap = typeof(EnsembleRunnerWorkflow).GetMethod("UnwrapException", BindingFlags.Static | BindingFlags.NonPublic);
+            var innermost = new DependencyResolutionException("No constructor fits.");
+
+            Assert.Same(innermost, unwrap.Invoke(null, new object[] { new TargetInvocationException(innermost) }));
         }
     }
 }

@@ -139,13 +139,15 @@ namespace Rendaro.Frontend
 
         /// <summary>
         /// Strips DependencyResolutionException and TargetInvocationException layers until a
-        /// different type remains. If such a layer has no inner exception, the result is null.
+        /// different type remains. A layer with no inner exception is the result itself.
         /// </summary>
         private static Exception UnwrapException(Exception originalException)
         {
             Exception exception = originalException;
             while (true)
             {
+                if (exception.InnerException == null)
+                    break;
                 if (exception is DependencyResolutionException)
                     exception = exception.InnerException;
                 else if (exception is TargetInvocationException)

@@ -152,7 +152,7 @@ namespace Rendaro.Frontend
                 this.SendMessage(new RunEnsembleRequest());
             }
 
-            this.OnPreviewKeyDown(e);
+            base.OnKeyDown(e);
         }
 
         #region Dialogs

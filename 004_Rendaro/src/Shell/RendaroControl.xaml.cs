@@ -113,7 +113,7 @@ namespace Rendaro.Shell
 			{
 				SendMessage(new RunEnsembleRequest());
 			}
-			base.OnPreviewKeyDown(e);
+			base.OnKeyDown(e);
 		}
 
 		#region Dialog Manegement

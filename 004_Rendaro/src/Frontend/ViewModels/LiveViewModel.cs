@@ -27,6 +27,7 @@ namespace Rendaro.Frontend.ViewModels
 		string _logMessage1;
 		string _logMessage2;
 		string _logMessage3;
+		DispatcherTimer _timer;
 
 		public LiveViewModel(Control patchControl, string patchName)
 		{
@@ -39,8 +40,8 @@ namespace Rendaro.Frontend.ViewModels
 			MenuItems = _menuItemRegistrar.MenuItems.Select(it => new ElementWrapper<UIElement>(it())).ToList();
 			// CPU loads are polled every 500 ms because no change event is used for them; voice
 			// count is pushed by an event instead.
-			var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500), IsEnabled = true };
-			timer.Tick += (s, e) =>
+			_timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500), IsEnabled = true };
+			_timer.Tick += (s, e) =>
 			{
 				OnPropertyChanged("AudioCpuLoad");
 				OnPropertyChanged("UiCpuLoad");
@@ -131,6 +132,7 @@ namespace Rendaro.Frontend.ViewModels
 			// Unsubscribing ends the logger's reference to this view model so the patch control
 			// can be released.
 			_logger.NewLogMessage -= OnLogMessage;
+			_timer.Stop();
 			PatchControl = null;
 			OnPropertyChanged("PatchControl");
 		}

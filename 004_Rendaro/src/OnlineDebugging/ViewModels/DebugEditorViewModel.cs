@@ -60,7 +60,7 @@ namespace Rendaro.OnlineDebugging.ViewModels
 
 			var frameworkVersion = string.Format("{0}.{1}.{2}",
 				Environment.Version.Major,
-				Environment.Version.MajorRevision,
+				Environment.Version.Minor,
 				Environment.Version.Build);
 
 			var frameworkAssemblyPathWPF = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}\WPF", frameworkVersion);
@@ -91,10 +91,11 @@ namespace Rendaro.OnlineDebugging.ViewModels
 			cp.IncludeDebugInformation = false;
 			cp.TreatWarningsAsErrors = false;
 			cp.CompilerOptions = string.Format("/lib:{0}", frameworkAssemblyPathWPF);
-			cp.CompilerOptions = string.Format("/lib:{0}", frameworkAssemblyPathFramework);
+			cp.CompilerOptions += string.Format(" /lib:{0}", frameworkAssemblyPathFramework);
 
 			var compilationResult = GetCompilationSourceCode();
 			var result = compiler.CompileAssemblyFromSource(cp, compilationResult);
+			compiler.Dispose();
 
 			if (result.Errors.HasErrors)
 			{

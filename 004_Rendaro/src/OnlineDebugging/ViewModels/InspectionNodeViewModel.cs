@@ -49,7 +49,8 @@ namespace Rendaro.OnlineDebugging.ViewModels
 				{
 					// The sequence is enumerated twice, once to count it and once to take the
 					// first 100 items.
-					var enumerable = ((IEnumerable) _instance).OfType<object>();
+					// A null value or a failed getter stands in for the collection and has no items.
+					var enumerable = (_instance as IEnumerable ?? new object[0]).OfType<object>();
 					if (enumerable.Count()>100)
 						MessageBox.Show("There are too many results - only the first 100 results will be shown.");
 					// We are only interested in the first 100
