@@ -34,7 +34,7 @@ namespace DocuGenerator {
             // null Namespace throws here.
             var myName = that.Namespace.StartsWith("Rendaro") || that.Namespace.Equals("System") ? 
                 that.Name : 
-                that.FullName;
+                (that.IsGenericType ? that.GetGenericTypeDefinition() : that).FullName;
             var args = that.GetGenericArguments();
             return args.Any() ?
                 myName.Replace( "`" + args.Length, "") :

@@ -127,7 +127,7 @@ namespace DocuGenerator {
         {
             var declaringTypes = categories.SelectMany(it => it.Types).ToList();
             foreach(var declaringType in declaringTypes)
-                WriteType(categories, declaringType, declaringType.Name);
+                WriteType(categories, declaringType, declaringType.FileName);
         }
 
         private static void WriteType(IEnumerable<Category> categories, DeclaringType type, string fileName)

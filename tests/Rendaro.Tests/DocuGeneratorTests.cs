@@ -28,6 +28,13 @@ namespace Rendaro.Tests.Docs
     [Doc(Summary = "Without a category.")]
     public class Plain { }
 
+    [Doc(Category = "Time", Summary = "Holds one.")]
+    public class Box<T>
+    {
+        [Doc(Summary = "How often.")]
+        public System.Collections.Generic.List<int> Counts { get; set; }
+    }
+
     public class DocuGeneratorTests
     {
         static string Run(params string[] args)
@@ -65,6 +72,9 @@ namespace Rendaro.Tests.Docs
             Assert.Contains("A point in a song.", File.ReadAllText(Path.Combine(folder, "Moment.html")));
             Assert.Contains("Without a category.", File.ReadAllText(Path.Combine(folder, "Plain.html")));
             Assert.Contains("A note.", File.ReadAllText(Path.Combine(folder, "Pitch.html")));
+            // Generic types: a page name Windows accepts, and their arguments by name.
+            Assert.Contains("<a href=\"Box(T).html\">Box&lt;T&gt;</a>", tone);
+            Assert.Contains("System.Collections.Generic.List&lt;Int32&gt;</td>", File.ReadAllText(Path.Combine(folder, "Box(T).html")));
         }
 
         [Fact]

@@ -35,6 +35,8 @@ namespace DocuGenerator.Model
         }
 
         public string Name { get; private set; }
+        // Windows file names take no angle brackets: the page of Box<T> is Box(T).html.
+        public string FileName { get { return Name.Replace('<', '(').Replace('>', ')'); } }
         public bool CanLinkTo { get; private set; }
         public string Summary { get; private set; }
         public IEnumerable<Property> Properties { get; private set; }
