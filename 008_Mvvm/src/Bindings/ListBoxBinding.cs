@@ -13,15 +13,15 @@ namespace Mvvm.Bindings
 			FrameworkElement view,
 			object viewModel)
 		{
-			// The first ForEach fills each ListBox, then passes the same items on to the selection
-			// step.
+			// The first ForEach fills each ListBox named after a property, then passes every
+			// property on to the selection step.
 			viewModel
 				.GetType()
 				.GetProperties()
 				.Select(it => new {ListBox = view.FindName(it.Name).AsExactly<ListBox>(), Property = it})
-				.Where(it => it.ListBox != null)
 				.ForEach(it =>
 				{
+					if (it.ListBox == null) return;
 					it.ListBox.ItemTemplate = new DynamicDataTemplate(viewFactory).DataTemplate;
 					var collection = it.Property.GetValue(viewModel, null);
 					it.ListBox.ItemsSource = collection is IEnumerable ? (IEnumerable)collection : Enumerable.Empty<object>();

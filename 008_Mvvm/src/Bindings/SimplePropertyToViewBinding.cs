@@ -49,11 +49,10 @@ namespace Mvvm.Bindings
 								}
 								else
 								{
-									// With no setter the default binding mode is used, and for
-									// TextBox.Text that mode is two-way, so it may try to write to
-									// a property without a setter.
+									// With no setter the binding only reads, whatever the element's
+									// default mode (two-way for TextBox.Text).
 									var frameworkElement = it.FrameworkElement;
-						            frameworkElement.SetBinding(_propertyToBind, it.Property.Name);
+						            frameworkElement.SetBinding(_propertyToBind, new Binding(it.Property.Name) { Mode = BindingMode.OneWay });
 								}
 				         	});
 		}
