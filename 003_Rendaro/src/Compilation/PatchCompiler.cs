@@ -40,10 +40,6 @@ namespace Rendaro.Compilation
 		private readonly Dictionary<string, Func<Control>> _xamlCache = new Dictionary<string, Func<Control>>();
 		private bool _patchGenerated;
 
-		public PatchCompiler()
-		{
-		}
-
 
 		public Patch GeneratePatch(Ensemble ensemble)
 		{
