@@ -20,29 +20,29 @@ namespace Mvvm
 
         public object GetViewForModel<TViewModel>()
         {
-            var viewModelPropertyType = typeof(TViewModel);
-            return GetViewForModel(viewModelPropertyType);
+            var viewModelType = typeof(TViewModel);
+            return GetViewForModel(viewModelType);
         }
 
         public object GetViewForModel(object viewModel)
         {
-            var viewModelPropertyType = viewModel.GetType();
+            var viewModelType = viewModel.GetType();
 
-            return DoGetViewForModel(viewModel, viewModelPropertyType);
+            return DoGetViewForModel(viewModel, viewModelType);
         }
 
-        public object GetViewForModel(Type viewModelPropertyType)
+        public object GetViewForModel(Type viewModelType)
         {
-            var viewModel = _lifetimeScope.Resolve(viewModelPropertyType);
-            return DoGetViewForModel(viewModel, viewModelPropertyType);
+            var viewModel = _lifetimeScope.Resolve(viewModelType);
+            return DoGetViewForModel(viewModel, viewModelType);
         }
 
-        private object DoGetViewForModel(object viewModel, Type viewModelPropertyType)
+        private object DoGetViewForModel(object viewModel, Type viewModelType)
         {
-            var viewTypeName = GetViewTypeName(viewModelPropertyType);
+            var viewTypeName = GetViewTypeName(viewModelType);
             // Only the view model's own assembly is searched; the first type whose full name
             // matches wins.
-            var viewType = viewModelPropertyType.Assembly.GetTypes().FirstOrDefault(it => it.FullName == viewTypeName);
+            var viewType = viewModelType.Assembly.GetTypes().FirstOrDefault(it => it.FullName == viewTypeName);
             if (viewType == null)
                 throw new Exception("View '" + viewTypeName + "' was not found.");
 

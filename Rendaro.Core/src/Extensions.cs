@@ -35,9 +35,9 @@ namespace Rendaro
               /// Strips the prefix when present, then one leading dot, so a root given without a
               /// trailing separator still yields a relative path.
               /// </summary>
-              public static string SubtractLeftPath(this string path, string summand)
+              public static string SubtractLeftPath(this string path, string prefix)
         {
-            if(path.StartsWith(summand)) path = path.Substring(summand.Length);
+            if(path.StartsWith(prefix)) path = path.Substring(prefix.Length);
             return path.StartsWith(".") ? path.Remove(0, 1) : path;
         }
 
@@ -113,8 +113,8 @@ namespace Rendaro
         public System.Func<int?, object> GetValueMethod { get; private set; }
         public System.Action<object, int?> SetValueMethod { get; private set; }
         public bool IsAction { get { return IsParamlessAction || IsParamAction; } }
-        public bool IsParamlessAction { get { return MemberType.IsGenericType && MemberType.GetGenericTypeDefinition() == typeof(System.Action<>); } }
-        public bool IsParamAction { get { return MemberType == typeof(System.Action); } }
+        public bool IsParamAction { get { return MemberType.IsGenericType && MemberType.GetGenericTypeDefinition() == typeof(System.Action<>); } }
+        public bool IsParamlessAction { get { return MemberType == typeof(System.Action); } }
 
         /// <summary>
         /// A binding with an index matches on its name without the index; one without matches only

@@ -59,28 +59,28 @@ namespace Rendaro.Builtin
 				}
 
 				float[] floats;
-				WaveStream mp3;
+				WaveStream reader;
 				if (string.Equals(Path.GetExtension(_fileName), ".wav", StringComparison.OrdinalIgnoreCase))
-					mp3 = new WaveFileReader(_fileName);
+					reader = new WaveFileReader(_fileName);
 				else
-					mp3 = new Mp3FileReader(_fileName);
-				using (mp3)
+					reader = new Mp3FileReader(_fileName);
+				using (reader)
 				{
-					if (mp3.WaveFormat.BitsPerSample != 16)
+					if (reader.WaveFormat.BitsPerSample != 16)
 						throw new Exception("16bit required");
-					if (mp3.WaveFormat.Channels > 2)
+					if (reader.WaveFormat.Channels > 2)
 						throw new Exception("1 or 2 channels required");
-					Channels = mp3.WaveFormat.Channels;
-					using (var pcmStream = WaveFormatConversionStream.CreatePcmStream(mp3))
+					Channels = reader.WaveFormat.Channels;
+					using (var pcmStream = WaveFormatConversionStream.CreatePcmStream(reader))
 					{
-						var bitsLength = new Pcm16BitToSampleProvider(pcmStream);
+						var sampleProvider = new Pcm16BitToSampleProvider(pcmStream);
 						// Length is counted in frames, as bytes divided by BlockAlign. For 16-bit
 						// stereo, 4000 bytes make 1000 frames.
-						Length = pcmStream.Length / mp3.WaveFormat.BlockAlign;
+						Length = pcmStream.Length / reader.WaveFormat.BlockAlign;
 						// The array is sized in bytes, which is at least the number of samples, so
 						// it is larger than the Read needs.
 						floats = new float[pcmStream.Length];
-						bitsLength.Read(floats, 0, floats.Length);
+						sampleProvider.Read(floats, 0, floats.Length);
 					}
 				}
 

@@ -36,7 +36,7 @@ namespace Rendaro.UIRuntime
                           {
                               foreach (FieldAndPropWrapper actionBinding in actionBindings)
                               {
-                                  if (actionBinding.IsParamAction)
+                                  if (actionBinding.IsParamlessAction)
                                   {
                                       ((Action)actionBinding.GetValueMethod(0))();
                                   }

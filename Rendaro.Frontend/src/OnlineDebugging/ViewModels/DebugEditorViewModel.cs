@@ -93,8 +93,8 @@ namespace Rendaro.OnlineDebugging.ViewModels
 			cp.CompilerOptions = string.Format("/lib:{0}", frameworkAssemblyPathWPF);
 			cp.CompilerOptions += string.Format(" /lib:{0}", frameworkAssemblyPathFramework);
 
-			var compilationResult = GetCompilationSourceCode();
-			var result = compiler.CompileAssemblyFromSource(cp, compilationResult);
+			var sourceCode = GetCompilationSourceCode();
+			var result = compiler.CompileAssemblyFromSource(cp, sourceCode);
 			compiler.Dispose();
 
 			if (result.Errors.HasErrors)
