@@ -27,7 +27,7 @@ namespace Rendaro
         private readonly UiManager _uiManager;
         private readonly Lazy<VoiceManager> _voiceManager;
         private readonly Lazy<IUserLogger> _logger;
-        private readonly System.Collections.Generic.List<MetaPatch> _patches = new System.Collections.Generic.List<MetaPatch>();
+        private readonly List<MetaPatch> _patches = new List<MetaPatch>();
         private readonly PatchCompiler _currentPatchCompiler;
 
         #pragma warning restore 0169, 0649, 1591, 0414
@@ -61,8 +61,7 @@ namespace Rendaro
             MetaPatch metaPatch = _patches.First(it => it.Patch == rootPatch);
             Control rootPatchControl = CreatePatchControl(metaPatch);
 
-            int i = 0;
-            SetupPatchPanels(metaPatch, i);
+            SetupPatchPanels(metaPatch, 0);
 
             RootPatch = rootPatch;
             RootPatchControl = rootPatchControl;
@@ -127,7 +126,7 @@ namespace Rendaro
                     {
                         MarkupExtension = it,
                         Patch = descendantPatches.FirstOrDefault(it2 =>
-                            it2.Descendents.Contains((DependencyObject)(object)it.Parent))
+                            it2.Descendents.Contains(it.Parent))
                     })
                 .Where(it => it.Patch != null)
                 .ToList();
@@ -158,39 +157,37 @@ namespace Rendaro
 
         private static BackendBindingEndpoint GetCodeBehindBindingTarget(string bindingPath, MetaPatch patch)
         {
-            var foo =
-                from bindingPath2 in bindingPath.Split(new[] {";"}, StringSplitOptions.RemoveEmptyEntries)
-                select patch.FindDescendantByPath<FieldAndPropWrapper>(bindingPath2) into metaProp
+            var targets =
+                from path in bindingPath.Split(new[] {";"}, StringSplitOptions.RemoveEmptyEntries)
+                select patch.FindDescendantByPath<FieldAndPropWrapper>(path) into metaProp
                 select new { metaProp, couldCreateBinding = !(metaProp == null) } into it
                 where it.couldCreateBinding
                 select it.metaProp;
 
-            return new BackendBindingEndpoint(foo.ToList());
+            return new BackendBindingEndpoint(targets.ToList());
         }
         
         public void RestoreState(IEnumerable<PatchDto> patchDtos)
         {
-            var foo =
+            var properties =
                 from patchDto in patchDtos
-                select new {@dto = patchDto, metaPatch = _patches.FirstOrDefault(it => it.RootPath == patchDto.RootPath) } into a
-                where a.metaPatch != null
-                from metaProp in a.metaPatch.PersistProperties
-                select new {@dto = a, metaProp} into a2
-                let dtoProp = a2.dto.dto.Properties.FirstOrDefault(it => it.Name == a2.metaProp.MemberName)
+                select new {dto = patchDto, metaPatch = _patches.FirstOrDefault(it => it.RootPath == patchDto.RootPath) } into patch
+                where patch.metaPatch != null
+                from metaProp in patch.metaPatch.PersistProperties
+                select new {patch, metaProp} into member
+                let dtoProp = member.patch.dto.Properties.FirstOrDefault(it => it.Name == member.metaProp.MemberName)
                 where dtoProp != null
-                select new { a2.metaProp, dtoProp, metaPatch = a2.dto.metaPatch };
-            
-            var foo2 = foo.ToList();
+                select new { member.metaProp, dtoProp, member.patch.metaPatch };
 
-            foreach(var dynom in foo2)
+            foreach(var property in properties.ToList())
             {
                 try
                 {
-                    dynom.metaProp.SetValueMethod(dynom.dtoProp.Value, null);
+                    property.metaProp.SetValueMethod(property.dtoProp.Value, null);
                 }
                 catch(Exception ex)
                 {
-                    _logger.Value.Log("ERROR: Could not restore property: " + dynom.dtoProp.Name + " / " + dynom.dtoProp.Value + ": " + ex.Message, false);
+                    _logger.Value.Log("ERROR: Could not restore property: " + property.dtoProp.Name + " / " + property.dtoProp.Value + ": " + ex.Message, false);
                 }
             }
         }
