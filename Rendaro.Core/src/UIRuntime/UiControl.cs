@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using Utils.Documentation;
@@ -19,8 +18,6 @@ namespace Rendaro.UIRuntime
         public static readonly DependencyProperty SizeProperty;
 
         public static readonly DependencyProperty PaddingProperty;
-
-        private PropertyChangedEventHandler propertyChangedHandler;
 
         static UiControl()
         {
@@ -86,40 +83,12 @@ namespace Rendaro.UIRuntime
             return (this.Template.FindName(partName, this) as T) ?? (new T());
         }
 
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                // Lock-free subscribe. Delegates are immutable, so a combined one is swapped in
-                // only if the field still holds the value read; otherwise the loop retries with
-                // the newer value.
-                PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChangedHandler;
-                PropertyChangedEventHandler propertyChangedEventHandler2;
-                do
-                {
-                    propertyChangedEventHandler2 = propertyChangedEventHandler;
-                    propertyChangedEventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value), propertyChangedEventHandler2);
-                }
-                while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
-            }
-            remove
-            {
-                // Same retry loop as add, using Delegate.Remove.
-                PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChangedHandler;
-                PropertyChangedEventHandler propertyChangedEventHandler2;
-                do
-                {
-                    propertyChangedEventHandler2 = propertyChangedEventHandler;
-                    propertyChangedEventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value), propertyChangedEventHandler2);
-                }
-                while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
-            }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
 
         protected void OnPropertyChanged(string p)
         {
-            if(propertyChangedHandler != null)
-                propertyChangedHandler(this, new PropertyChangedEventArgs(p));
+            if(PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(p));
         }
     }
 }
