@@ -72,8 +72,7 @@ namespace Rendaro.Persistence
                                                     .ToArray()
                                   };
 
-            string ret = JsonConvert.SerializeObject(ensembleDto, _jsonSerializerSettings);
-            return ret;
+            return JsonConvert.SerializeObject(ensembleDto, _jsonSerializerSettings);
         }
 
         /// <summary>
@@ -82,8 +81,7 @@ namespace Rendaro.Persistence
         public Lazy<IEnumerable<PatchDto>> PersistCurrentState()
         {
             string json = this.PersistCurrentStateToJson();
-            Tuple<EnsembleDto, Lazy<IEnumerable<PatchDto>>> foo = Deserialize(json);
-            return foo.Item2;
+            return Deserialize(json).Item2;
         }
 
         /// <summary>
@@ -113,15 +111,15 @@ namespace Rendaro.Persistence
             int i = 0;
             while (true)
             {
-                int assemblyNameIndex = json.IndexOf("RENDARO_Dynamic_Assembly_", i);
+                int assemblyNameIndex = json.IndexOf(PatchCompilationInfo.DynamicAssemblyCountingName, i);
 
                 if (assemblyNameIndex == -1)
                 {
                     return json;
                 }
 
-                json = json.Remove(assemblyNameIndex, "RENDARO_Dynamic_Assembly_".Length + 8);
-                json = json.Insert(assemblyNameIndex, "RENDARO_Dynamic_Assembly_" + _patchCompilationInfo.CountingSuffix);
+                json = json.Remove(assemblyNameIndex, PatchCompilationInfo.DynamicAssemblyCountingName.Length + PatchCompilationInfo.CountingDigits);
+                json = json.Insert(assemblyNameIndex, PatchCompilationInfo.DynamicAssemblyCountingName + _patchCompilationInfo.CountingSuffix);
                 i = assemblyNameIndex + 1;
             }
         }
