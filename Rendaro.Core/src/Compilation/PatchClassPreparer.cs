@@ -92,7 +92,7 @@ namespace Rendaro.Compilation
 
             // Include paths resolve against this file's directory, or the library root when they
             // start with a backslash.
-            var _myIncludes = includes.Select(it => new Include(it, ensembleFileName, _library.LibraryDirectory)).ToList();
+            var newIncludes = includes.Select(it => new Include(it, ensembleFileName, _library.LibraryDirectory)).ToList();
 
             IEnumerable<string> localUsings;
             newClassCode = ParseAndProcessDirectives(newClassCode, "#u", out localUsings);
@@ -106,14 +106,14 @@ namespace Rendaro.Compilation
             if (functions.Any())
                 throw new Exception("#new statements are not supported yet.");
 
-            var sr = functions.Aggregate(string.Empty, (a, b) => a + "public " + b + "\r\n");
-            var vb = functions.Aggregate(string.Empty, (a, b) => a + "public " + b + ";\r\n");
+            var functionMembers = functions.Aggregate(string.Empty, (a, b) => a + "public " + b + "\r\n");
+            var functionStatements = functions.Aggregate(string.Empty, (a, b) => a + "public " + b + ";\r\n");
             // Each include's namespace is added as a using, so included classes can be named
             // without qualification; Distinct drops duplicates.
-            var bb = localUsings.Concat(_myIncludes.Select(it => it.Namespace)).Distinct().Aggregate(string.Empty, (a, b) => a + "using " + b + ";\r\n");
+            var usings = localUsings.Concat(newIncludes.Select(it => it.Namespace)).Distinct().Aggregate(string.Empty, (a, b) => a + "using " + b + ";\r\n");
             // Braces are doubled because this is a format string; the file name goes into a
             // verbatim attribute string.
-            var s = string.Format(
+            var code = string.Format(
     @"
 using System;
 using System.Diagnostics;
@@ -149,16 +149,16 @@ namespace {1}
 
 		{4}
 	}}
-}}", bb, nameSpace, className, ctorCode, newClassCode, sr, vb, ensembleFileName);
+}}", usings, nameSpace, className, ctorCode, newClassCode, functionMembers, functionStatements, ensembleFileName);
 
 
             // Each class is written to its own temp file so compiler errors can be traced back to
             // the class by file name.
-            var fileTempFileName = Path.GetTempFileName();
-            System.IO.File.WriteAllText(fileTempFileName, s);
-            _sourceCodeFiles.Add(new SourceFile(fileTempFileName, className));
+            var tempFileName = Path.GetTempFileName();
+            System.IO.File.WriteAllText(tempFileName, code);
+            _sourceCodeFiles.Add(new SourceFile(tempFileName, className));
             _imports.AddRange(imports);
-            _includes.AddRange(_myIncludes);
+            _includes.AddRange(newIncludes);
         }
 
 

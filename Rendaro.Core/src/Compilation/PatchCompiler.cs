@@ -78,9 +78,9 @@ namespace Rendaro.Compilation
 			var codeDomProvider = new CSharpCodeProvider(new Dictionary<string, string> { { "CompilerVersion", "v4.0" } });
 			var compilerParameters = new CompilerParameters();
 
-			var vp = string.Format("{0}.{1}.{2}", Environment.Version.Major, Environment.Version.Minor, Environment.Version.Build);
-			var wpfBuildInLocation = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}\WPF", vp);
-			var netfwLibLocation = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}", vp);
+			var frameworkVersion = string.Format("{0}.{1}.{2}", Environment.Version.Major, Environment.Version.Minor, Environment.Version.Build);
+			var wpfBuildInLocation = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}\WPF", frameworkVersion);
+			var netfwLibLocation = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}", frameworkVersion);
 
 			new[]
 			{
@@ -114,17 +114,17 @@ namespace Rendaro.Compilation
 
 				foreach (CompilerError error in compilerResults.Errors)
 				{
-					var sc = pcp.SourceCodeFiles.FirstOrDefault(it => Path.GetFileName(it.TempFileName) == Path.GetFileName(error.FileName));
-					if (sc != null)
-						errors += string.Format("\r\n'{0}' in  LINE: {1}  -  {2}", sc.ClassName, sc.MapLine(error.Line), error.ErrorText);
+					var sourceFile = pcp.SourceCodeFiles.FirstOrDefault(it => Path.GetFileName(it.TempFileName) == Path.GetFileName(error.FileName));
+					if (sourceFile != null)
+						errors += string.Format("\r\n'{0}' in  LINE: {1}  -  {2}", sourceFile.ClassName, sourceFile.MapLine(error.Line), error.ErrorText);
 					else
 						errors += "\r\n" + error.ErrorText;
 				}
 
 				errors += "\r\n------------ END ERRORS ------------\r\n";
 
-				foreach (var sc in pcp.SourceCodeFiles)
-					errors += File.ReadAllLines(sc.TempFileName).SkipWhile(string.IsNullOrWhiteSpace).Select((it, i) => (i + 1) + "  " + it).Aggregate("\r\n" + sc.ClassName + ":", (a, b) => a + "\r\n" + b);
+				foreach (var sourceFile in pcp.SourceCodeFiles)
+					errors += File.ReadAllLines(sourceFile.TempFileName).SkipWhile(string.IsNullOrWhiteSpace).Select((it, i) => (i + 1) + "  " + it).Aggregate("\r\n" + sourceFile.ClassName + ":", (a, b) => a + "\r\n" + b);
 
 				pcp.SourceCodeFiles.ForEach(it => File.Delete(it.TempFileName));
 				throw new Exception(errors);
@@ -164,10 +164,10 @@ namespace Rendaro.Compilation
 			var xDocument = XDocument.Parse(xaml);
 			xDocument.Descendants().Attributes().Where(it => it.Value.StartsWith("$")).ForEach(it => { it.Value = "{uiRuntime:UiBindingMarkupExtension " + it.Value.Substring(1) + "}"; });
 
-			var c = (Control)XamlReader.Parse(xDocument.ToString());
+			var control = (Control)XamlReader.Parse(xDocument.ToString());
 			_xamlCache[xaml] = () => (Control)XamlReader.Parse(xDocument.ToString());
 
-			return c;
+			return control;
 		}
 
 

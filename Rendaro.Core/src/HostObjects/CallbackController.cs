@@ -27,18 +27,18 @@ namespace Rendaro.HostObjects
             // Works on a snapshot array, so a register or removal during the loop does not disturb
             // iteration.
             var cbs = _callbackControls;
-            var mustDo = false;
+            var hasStopRequests = false;
 
             foreach (var cb in cbs)
             {
                 // Stopped callbacks are never invoked again, even before they are removed.
                 if (cb.StopRequest)
-                    mustDo = true;
+                    hasStopRequests = true;
                 else
                     cb.Raise(args);
             }
 
-            if (mustDo)
+            if (hasStopRequests)
             {
                 foreach (var cb in cbs)
                 {
