@@ -23,7 +23,7 @@ namespace Mvvm.Bindings
 					it.ItemsControl.ItemTemplate = new DynamicDataTemplate(viewFactory).DataTemplate;
 					var collection = it.Property.GetValue(viewModel, null);
 					// A null or non-enumerable value shows an empty list instead of failing.
-					it.ItemsControl.ItemsSource = collection is IEnumerable ? (IEnumerable)collection : Enumerable.Empty<object>();
+					it.ItemsControl.ItemsSource = collection as IEnumerable ?? Enumerable.Empty<object>();
 				});
 		}
 	}

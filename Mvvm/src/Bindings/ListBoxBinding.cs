@@ -24,7 +24,7 @@ namespace Mvvm.Bindings
 					if (it.ListBox == null) return;
 					it.ListBox.ItemTemplate = new DynamicDataTemplate(viewFactory).DataTemplate;
 					var collection = it.Property.GetValue(viewModel, null);
-					it.ListBox.ItemsSource = collection is IEnumerable ? (IEnumerable)collection : Enumerable.Empty<object>();
+					it.ListBox.ItemsSource = collection as IEnumerable ?? Enumerable.Empty<object>();
 				})
 				.Where(it => it.Property.Name.StartsWith("Selected"))
 				.Select(it => new {ListBox = view.FindName(it.Property.Name.Remove(0,"Selected".Length) + "s").AsExactly<ListBox>(), it.Property})

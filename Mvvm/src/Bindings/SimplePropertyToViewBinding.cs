@@ -28,20 +28,14 @@ namespace Mvvm.Bindings
 				.GetProperties()
 				.Select(it => new { FrameworkElement = view.FindName(it.Name).AsExactly<T>(), Property = it })
 				.Where(it => it.FrameworkElement != null)
-				.Where(it =>
-				{
-					var frameworkElement = it.FrameworkElement;
-					return frameworkElement.GetBindingExpression(_propertyToBind) == null;
-				})
+				.Where(it => it.FrameworkElement.GetBindingExpression(_propertyToBind) == null)
 				.ForEach(it =>
 				         	{
 								// With a setter the binding writes on every keystroke; a
 								// write-only property gets OneWayToSource.
 								if (it.Property.GetSetMethod() != null)
 								{
-									Binding binding;
-									var frameworkElement = it.FrameworkElement;
-									frameworkElement.SetBinding(_propertyToBind,	 binding = new Binding(it.Property.Name) 
+									it.FrameworkElement.SetBinding(_propertyToBind, new Binding(it.Property.Name) 
 											{
 												UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 												Mode = it.Property.GetGetMethod() != null ? BindingMode.TwoWay : BindingMode.OneWayToSource
@@ -51,8 +45,7 @@ namespace Mvvm.Bindings
 								{
 									// With no setter the binding only reads, whatever the element's
 									// default mode (two-way for TextBox.Text).
-									var frameworkElement = it.FrameworkElement;
-						            frameworkElement.SetBinding(_propertyToBind, new Binding(it.Property.Name) { Mode = BindingMode.OneWay });
+									it.FrameworkElement.SetBinding(_propertyToBind, new Binding(it.Property.Name) { Mode = BindingMode.OneWay });
 								}
 				         	});
 		}

@@ -296,8 +296,7 @@ namespace Rendaro.HostObjects
 		{
 			// Since NextDouble is below 1, a probability of 1 or more is always true, and 0 or
 			// less is always false.
-			var op = _random.NextDouble();
-			return op < propability;
+			return _random.NextDouble() < propability;
 		}
 
 		[Doc(Summary = "Returns true in 'propability' % of all cases and executes the given function. Propability is a value between 0.0 and 1.0.")]
@@ -365,8 +364,7 @@ namespace Rendaro.HostObjects
 		[Doc(Summary = "Creates a new voice with the given callback and returns a CallbackControl for that voice. The voice is scheduled by the given sample rate. If the sample rate is higher than the current autio sample rate, the autio smaple rate is used. The CallbackControl is passed to the callback function so that it can be accessed from inside the callback.")]
 		protected Voice Voice(double hz, Action<CallbackControl> del, bool stopWhenParentStops = true)
 		{
-			var op = new Voice(_voiceManager, SampleRate, hz, del, stopWhenParentStops);
-			return op;
+			return new Voice(_voiceManager, SampleRate, hz, del, stopWhenParentStops);
 		}
 
 		//---------------------------------------------------------------------- Note96

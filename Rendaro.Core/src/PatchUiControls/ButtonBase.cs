@@ -22,20 +22,20 @@ namespace Rendaro.PatchUiControls
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(ButtonBase), new FrameworkPropertyMetadata(typeof(ButtonBase)));
             // Preview (tunneling) events fire before child elements can mark the click handled.
             // The parameter is read at press time, so later changes to PressDownParam take effect.
-            ControlPropertyManager.RegisterProperty<ButtonBase>("PressDown").BindAsAction(new Action<ButtonBase, Action<object>>((button, callback) =>
+            ControlPropertyManager.RegisterProperty<ButtonBase>("PressDown").BindAsAction((button, callback) =>
             {
                 button.PreviewMouseLeftButtonDown += delegate(object s, MouseButtonEventArgs e)
                 {
                     callback(button.PressDownParam);
                 };
-            }));
-            ControlPropertyManager.RegisterProperty<ButtonBase>("PressUp").BindAsAction(new Action<ButtonBase, Action<object>>((button, callback) =>
+            });
+            ControlPropertyManager.RegisterProperty<ButtonBase>("PressUp").BindAsAction((button, callback) =>
             {
                 button.PreviewMouseLeftButtonUp += delegate(object s, MouseButtonEventArgs e)
                 {
                     callback(button.PressUpParam);
                 };
-            }));
+            });
         }
 
         [Utils.Documentation.Doc]

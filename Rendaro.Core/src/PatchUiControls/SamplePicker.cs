@@ -57,7 +57,7 @@ namespace Rendaro.PatchUiControls
             {
                 _selectedSample = value;
                 // Closing the popup here means picking an entry from the list dismisses it.
-                if ((object)_popup != null)
+                if (_popup != null)
                 {
                     _popup.IsOpen = false;
                 }

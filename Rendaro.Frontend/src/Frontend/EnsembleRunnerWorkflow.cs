@@ -47,7 +47,7 @@ namespace Rendaro.Frontend
 
             var patch = _runtimeScope.Current.PatchManager.RootPatch;
             // When nothing is running there is nothing to overwrite, so no confirmation is asked.
-            if (patch == global::Rendaro.HostObjects.Patch.Empty)
+            if (patch == Patch.Empty)
             {
                 normalRun();
                 return;
