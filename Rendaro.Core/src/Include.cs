@@ -15,7 +15,7 @@ namespace Rendaro
 				include = Path.Combine(Path.GetDirectoryName(parentFileName), include);
 
 			// The ".rendaro" extension is always appended, so includes are written without it.
-			FullFileName = include + ".rendaro";
+			FullFileName = include + EnsembleLibrary.Library.PatchFileExtension;
 			ClassName = FullFileName.GetClassName();
 			Namespace = FullFileName.GetNameSpace(libraryPath);
 		}

@@ -83,7 +83,7 @@ namespace Rendaro.EnsembleLibrary
         private static System.Collections.Generic.IEnumerable<LibraryItem> CreateItems(DirectoryInfo di)
         {
             // Only files with the patch extension count as items.
-            return di.GetFiles("*.rendaro").Select(fileInfo => new LibraryItem(fileInfo.FullName)).ToList();
+            return di.GetFiles("*" + Library.PatchFileExtension).Select(fileInfo => new LibraryItem(fileInfo.FullName)).ToList();
         }
 
         private static System.Collections.Generic.IEnumerable<LibraryFolder> CreateFolders(DirectoryInfo di)
