@@ -63,7 +63,7 @@ namespace Rendaro.Frontend.OnlineDebugging.ViewModels
             // the running CLR version.
             string compileVersion = string.Format("{0}.{1}.{2}", System.Environment.Version.Major, System.Environment.Version.MajorRevision, System.Environment.Version.Build);
             var wpfDir = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}\WPF", compileVersion);
-            var brcDir = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}", compileVersion);
+            var frameworkDir = string.Format(@"C:\WINDOWS\Microsoft.NET\Framework\v{0}", compileVersion);
             // Microsoft.CSharp is needed for dynamic member access on Host. The frontend assembly
             // is referenced so snippets can use its types.
             new[]{
@@ -81,7 +81,7 @@ namespace Rendaro.Frontend.OnlineDebugging.ViewModels
             cp.IncludeDebugInformation = false;
             cp.TreatWarningsAsErrors = false;
             cp.CompilerOptions = string.Format("/lib:{0}", wpfDir);
-            cp.CompilerOptions = string.Format("/lib:{0}", brcDir);
+            cp.CompilerOptions = string.Format("/lib:{0}", frameworkDir);
             var results = provider.CompileAssemblyFromSource(cp, new[] {
                 GetCompilationSourceCode()});
 
