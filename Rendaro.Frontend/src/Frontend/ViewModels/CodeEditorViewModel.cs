@@ -78,8 +78,7 @@ namespace Rendaro.Frontend.ViewModels
 
 		public void HandleMessage(EditDocumentRequest message)
 		{
-			string fileName = message.FileName;
-			ShowDocument(fileName);
+			ShowDocument(message.FileName);
 		}
 		public void HandleMessage(EnsembleBrowserNew.BrowserSelectionChangedMessage message)
 		{

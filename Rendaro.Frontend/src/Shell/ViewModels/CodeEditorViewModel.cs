@@ -166,8 +166,7 @@ namespace Rendaro.Shell.ViewModels
 
 		public void HandleMessage(EditDocumentRequest message)
 		{
-			var fileName = message.FileName;
-			ShowDocument(fileName);
+			ShowDocument(message.FileName);
 		}
 
 		public void HandleMessage(Frontend.EnsembleBrowserNew.BrowserSelectionChangedMessage message)
